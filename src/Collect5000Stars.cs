@@ -1,0 +1,135 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Quest that completes once the star total reaches 5000, paying 10 coins; completion is kept in
+/// the saved record.
+/// </summary>
+public class Collect5000Stars : MahjongQuest
+{
+    const int TARGET_COUNT = 5000;
+
+    public override int GroupIndex
+    {
+        get
+        {
+            return 0;
+        }
+    }
+
+    public override int Index
+    {
+        get
+        {
+            return 14;
+        }
+    }
+
+    public override string Title
+    {
+        get
+        {
+            return "Master of the universe";
+        }
+    }
+
+    public override string Description
+    {
+        get
+        {
+            return "Collect 5000 stars.";
+        }
+    }
+
+    public override string RewardItemName
+    {
+        get
+        {
+            return "coin";
+        }
+    }
+
+    public override int RewardCount
+    {
+        get
+        {
+            return 10;
+        }
+    }
+
+    public override string ID
+    {
+        get
+        {
+            return "Collect5000Stars";
+        }
+    }
+
+    protected override bool IsAchieved
+    {
+        get
+        {
+            // True only after OnClearedTarget has set and saved the flag.
+            return Data.gameData.record.isCollect5000Stars;
+        }
+    }
+
+    public override bool IsNeedProgress
+    {
+        get
+        {
+            return true;
+        }
+    }
+
+    public override float Progress
+    {
+        get
+        {
+            int currentCount = Data.TotalStarCount;
+            // Not clamped: 7500 stars gives 1.5.
+            float progress = (float)currentCount / (float)TARGET_COUNT;
+            return progress;
+        }
+    }
+
+    public override void BeginTracking()
+    {
+        ClearPopupHandler.onChangeTotalStarCount += OnClearedTarget;
+    }
+
+    public override void EndTracking()
+    {
+        ClearPopupHandler.onChangeTotalStarCount -= OnClearedTarget;
+    }
+
+    public override string GetProgress()
+    {
+        // Not capped, so 7500 stars shows "7500/5000".
+        int counter = Data.TotalStarCount;
+
+        return string.Format("{0}/{1}", counter, TARGET_COUNT);
+    }
+
+    void OnAchieved()
+    {
+        State = PriveLio.Quest.STATE.ACHIEVED;
+    }
+
+    /// <summary>
+    /// The saved-flag check keeps the achievement and save to the first time the threshold is met.
+    /// </summary>
+    void OnClearedTarget(int currentTotalStar)
+    {
+        if (Data.gameData.record.isCollect5000Stars == false)
+        {
+            if (currentTotalStar >= TARGET_COUNT)
+            {
+                State = PriveLio.Quest.STATE.ACHIEVED;
+                Data.gameData.record.isCollect5000Stars = true;
+                // Saved at once so the completion survives a restart.
+                Data.gameData.SaveContext();
+            }
+        }
+    }
+}
