@@ -44,6 +44,9 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
   private Level currentLevel;
   private int starCount = 1;
 
+  public static event System.Action<int> onChangeTotalStarCount;
+  public static event System.Action onRated;
+
   #region IHandlerBase 멤버
 
   public void DoDataExchange()
@@ -140,6 +143,7 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
         levelData.record.earnedStar = this.currentLevel.BrightStarCount;
         levelData.record.SaveContext();
       }
+      if(onChangeTotalStarCount != null) onChangeTotalStarCount(DataContainer<Root>.Data.TotalStarCount);
 
       // NOTE. 클리어 정보
       levelData.record.clearCount++;
@@ -189,6 +193,7 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
           {
             PriveLio.Store.UncleBill.OpenStore();
 
+            if(onRated != null) onRated();
             DataContainer<Root>.Data.gameData.record.isRated = true;
             DataContainer<Root>.Data.gameData.SaveContext();
           }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DataBuilder;
 using PriveLio;
 
 /// <summary>

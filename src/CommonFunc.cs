@@ -3,6 +3,7 @@ using UnityEngine;
 using PriveLio;
 using PriveLio.Diagnostics;
 using PriveLio.Store;
+using Context = PriveLio.Context;
 using Alpha.CameraExtention;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
@@ -164,6 +165,60 @@ public class CommonFunc {
 		int min = (int)time / 60;
 		int sec = (int)time % 60;
 		return string.Format("{0:00}:{1:00}", min, sec);
+	}
+
+	public static DateTime Today { get { return DateTime.Today; } }
+
+	/// <summary>
+	/// Daily packs are the month pages of the current year, January to December: page = month - 1.
+	/// </summary>
+	public static int GetCurrentDailyMonth ()
+	{
+		return Today.Month - 1;
+	}
+
+	public static DateTime GetDailyMonth (int pageIndex)
+	{
+		return new DateTime(Today.Year, pageIndex + 1, 1);
+	}
+
+	public static int GetDailyIndexByDate (DateTime day)
+	{
+		return day.Month - 1;
+	}
+
+	public static int GetDaysInDailyMonth (int pageIndex)
+	{
+		return DateTime.DaysInMonth(Today.Year, pageIndex + 1);
+	}
+
+	/// <summary>
+	/// Height of the object's drawn bounds in world units; 0 when it draws nothing.
+	/// </summary>
+	public static float GetTargetY (GameObject target)
+	{
+		Renderer renderer = target.GetComponent<Renderer>();
+		return renderer != null ? renderer.bounds.size.y : 0f;
+	}
+
+	/// <summary>
+	/// The weekend sale runs all Saturday and Sunday, local time.
+	/// </summary>
+	public static bool IsWeekendSaleOn ()
+	{
+		DayOfWeek day = DateTime.Now.DayOfWeek;
+		return day == DayOfWeek.Saturday || day == DayOfWeek.Sunday;
+	}
+
+	/// <summary>
+	/// Time left until Monday 00:00 as "hh:mm:ss"; hours run past 24, e.g. "47:59:59" just after
+	/// Saturday begins.
+	/// </summary>
+	public static string GetWeekendSaleRemainTime ()
+	{
+		DateTime now = DateTime.Now;
+		TimeSpan remain = now.Date.AddDays((8 - (int)now.DayOfWeek) % 7) - now;
+		return string.Format("{0:00}:{1:00}:{2:00}", (int)remain.TotalHours, remain.Minutes, remain.Seconds);
 	}
 	
 	public static void RestorePurchase ()

@@ -1,28 +1,14 @@
-using DataBuilder;
 using PriveLio;
 using PriveLio.Diagnostics;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using Holoville.HOTween.Core.Easing;
 using Holoville.HOTween.Plugins;
-using JetBrains.Annotations;
-using ProtoBuf;
-using P31RestKit;
-using UnityTest;
-using UnityTest.IntegrationTestsFramework;
-using PriveLio.Notification;
-using PriveLio.SyncTime;
-using PriveLio.Backend;
 
 
-using Uncle = PriveLio.Backend.Uncle;
-using js = JsonFx.Json;
 using UnityEngine;
 using UnityEngine.UI;
-using PriveLio.Party;
-using DataBuilder.Party;
 //BEGIN USER CODE DIRECTIVES
-using RenewalFTUE;
 //END USER CODE DIRECTIVES
 
 public class DailyPiece : BMRecycler

@@ -21,6 +21,13 @@ public class Director : MonoBehaviour
 	/// Cache shared across scenes, keyed "lv_thumb_{pack}_{level}"; entries are only ever added.
 	/// </summary>
 	public static Dictionary<string, Mesh> levelMeshes = new Dictionary<string, Mesh>();
+
+	public static Director instance;
+	public const bool IS_DEPLOY_COIN_UI = true;
+	/// <summary>
+	/// Set when the daily puzzle being played was unlocked by a video.
+	/// </summary>
+	public static bool isDailyAd = false;
 	#endregion
 
 
@@ -28,6 +35,7 @@ public class Director : MonoBehaviour
 
 	void Awake()
 	{
+		instance = this;
 		if (Application.systemLanguage == SystemLanguage.Korean)
 		{
 			if (!BMTerms.IsTermsAgree())
@@ -67,6 +75,7 @@ public class Director : MonoBehaviour
 		// Runs on every start, so packs unlocked by stars or by purchase are opened again after a
 		// fresh install.
 		SetupPackages();
+		PriveLio.Quest.QuestManager.Start();
 
 		// 튜토리얼을 진행하지 않았다면 Play씬을 불러온다.
 		if (DataContainer<Root>.Data.gameData.record.isTutorialClear == false)
@@ -185,6 +194,17 @@ public class Director : MonoBehaviour
 
 		if (callback != null)
 			callback();
+	}
+
+	/// <summary>
+	/// A new coin counter under parent at depth z, shown by that screen's camera.
+	/// </summary>
+	public GameObject CreateCoinUI(Camera cam, Transform parent, float z)
+	{
+		GameObject coinUI = Instantiate(Resources.Load("CoinUI")) as GameObject;
+		coinUI.transform.parent = parent;
+		coinUI.transform.localPosition = new Vector3(0f, 0f, z);
+		return coinUI;
 	}
 	#endregion
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using PriveLio.Diagnostics;
-using PriveLio.Inputs;
 
 using LevelEditor;
 using UnityEngine;
@@ -36,14 +35,14 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene, IBoar
     /// </summary>
     List<Cell> board = new List<Cell>();
     List<Cell> cells = new List<Cell>();
-    List<Tile> tiles = new List<Tile>();
+    List<LevelEditor.Tile> tiles = new List<LevelEditor.Tile>();
     /// <summary>
     /// Keyed by a Vector3 position, so two tiles at exactly the same coordinates cannot both be
     /// stored.
     /// </summary>
-    Dictionary<Vector3, Tile> level = new Dictionary<Vector3, Tile>();
+    Dictionary<Vector3, LevelEditor.Tile> level = new Dictionary<Vector3, LevelEditor.Tile>();
 
-    Tile cursorTile;
+    LevelEditor.Tile cursorTile;
     ANCHOR cursorAnchor;
 
     int _width = 9;
@@ -101,6 +100,10 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene, IBoar
 
     public bool IsModified { get; set; }
     public int LevelIndex { get; private set; }
+    /// <summary>
+    /// Tile image picked in the overlay's palette; the overlay sends it by name as "ChangeIndex".
+    /// </summary>
+    public int SelectedIndex { get; private set; }
     #endregion
 
 
@@ -156,6 +159,12 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene, IBoar
     public void OnMouseRightUp(Vector3 location)
     {
 
+    }
+
+
+    void ChangeIndex(int index)
+    {
+        SelectedIndex = index;
     }
     #endregion
 }

@@ -1,5 +1,4 @@
 using PriveLio.Diagnostics;
-using PriveLio.Helper;
 
 using Data;
 

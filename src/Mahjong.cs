@@ -5,18 +5,6 @@ using System.Collections.Generic;
 
 using PriveLio.Diagnostics;
 
-using Data = Data_Latest;
-
-public interface IMahjongInterface {
-
-  void OnSetup( Mahjong game );
-  void OnMatchTile( Vector3 match1, Vector3 match2 );
-  void OnChangeTileState( Vector3 changedTile, bool isMatchable );
-  void OnUseHint( Vector3 tile1, Vector3 tile2 );
-  void OnShuffle( Vector3 tile, int imgIndex );
-  void OnGameOver( bool isWin );
-  void OnStarCountChanged( int starCount );
-}
 
 public class Mahjong : ITileListener {
 
@@ -63,6 +51,11 @@ public class Mahjong : ITileListener {
 
   public int HintUsed { get {return hintUsed;}}
   public int ShuffleUsed { get {return shuffleUsed;}}
+
+  public static event System.Action onUseFirstHint;
+  public static event System.Action onUseHintTenTimes;
+  public static event System.Action onUseFirstShuffle;
+  public static event System.Action onUseShuffleTenTimes;
   
   public Mahjong( int _packNum, int _levelNum, IMahjongInterface _listener) {
 
@@ -140,17 +133,17 @@ public class Mahjong : ITileListener {
 
     // Index, time and record come from the stored level; only the tile list reflects the current
     // board.
-    Data.Level level = Data.DataContainer<Data_Latest.Root>.Data.packages[currentLevel.PackNumber].levels[currentLevel.LevelNumber];
+    Data.Level level = DataContainer<Data.Root>.Data.packages[currentLevel.PackNumber].levels[currentLevel.LevelNumber];
     savedLevel.index = level.index;
     savedLevel.time = level.time;
     savedLevel.record = level.record;
     savedLevel.tiles = TileToString();
 
-    Data.DataContainer<Data.Root>.Data.gameData.record.savedPlayTime = (int) _playTime;
-    Data.DataContainer<Data.Root>.Data.gameData.record.savedStarCount = currentLevel.BrightStarCount;
-    Data.DataContainer<Data.Root>.Data.gameData.record.savedLevel = savedLevel;
+    DataContainer<Data.Root>.Data.gameData.record.savedPlayTime = (int) _playTime;
+    DataContainer<Data.Root>.Data.gameData.record.savedStarCount = currentLevel.BrightStarCount;
+    DataContainer<Data.Root>.Data.gameData.record.savedLevel = savedLevel;
 
-    Data.DataContainer<Data.Root>.Data.gameData.SaveContext();
+    DataContainer<Data.Root>.Data.gameData.SaveContext();
 
     Debug.Log("Game Saved");
   }
@@ -190,12 +183,25 @@ public class Mahjong : ITileListener {
     t1.MatchTile(t2);
   }
 
-  public void Hint() {
+  public void Hint(bool isTutorial = false) {
     Tile[] pair = GetMatchablePair();
     
     Debugger.Assert(pair.Length == 2);
 
     hintUsed ++;
+
+    // The tutorial's own hints are not the player's. Each event is raised before its saved value
+    // changes, because the quests check that value first.
+    if(!isTutorial) {
+      var record = DataContainer<Data.Root>.Data.gameData.record;
+      if(record.usedHintCount == 0 && onUseFirstHint != null) onUseFirstHint();
+      record.usedHintCount ++;
+      if(hintUsed == 10 && !record.isUsedHintTenTimes) {
+        if(onUseHintTenTimes != null) onUseHintTenTimes();
+        record.isUsedHintTenTimes = true;
+      }
+      DataContainer<Data.Root>.Data.gameData.SaveContext();
+    }
 
     if(listener != null) {
       listener.OnUseHint( GetTilePos(pair[0]),
@@ -357,6 +363,15 @@ public class Mahjong : ITileListener {
     }
 
     shuffleUsed ++;
+
+    var record = DataContainer<Data.Root>.Data.gameData.record;
+    if(record.usedShuffleCount == 0 && onUseFirstShuffle != null) onUseFirstShuffle();
+    record.usedShuffleCount ++;
+    if(shuffleUsed == 10 && !record.isUsedShuffleTenTimes) {
+      if(onUseShuffleTenTimes != null) onUseShuffleTenTimes();
+      record.isUsedShuffleTenTimes = true;
+    }
+    DataContainer<Data.Root>.Data.gameData.SaveContext();
   }
 
   public void OnStarCountChanged(int starCount) {

@@ -9,6 +9,7 @@ using PriveLio.Quest;
 public abstract class MahjongQuest : Quest
 {
     protected MahjongQuest() { }
+    protected static Data.Root Data { get { return DataContainer<Data.Root>.Data; } }
 
     public virtual bool IsNeedProgress
     {

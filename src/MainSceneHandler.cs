@@ -1,7 +1,7 @@
 using PriveLio.Context;
 using PriveLio.Diagnostics;
-using PriveLio.Memory;
 using PriveLio.Store;
+using UncleBill = PriveLio.Store.UncleBill;
 
 using Data;
 using UnityEngine;
@@ -18,6 +18,9 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
     [SerializeField] GameObject withAdLayout;
     [SerializeField] GameObject withoutAdLayout;
     [SerializeField] GameObject startBtn;
+    CoinUIControl coinUi;
+
+    public static event System.Action onRated;
 
 
     #endregion
@@ -45,6 +48,9 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 
         SwitchButtonLayout(!UncleBill.IsRich);
         ActivateStartBtn(true);
+        if (Director.IS_DEPLOY_COIN_UI && coinUi == null)
+            coinUi = Director.instance.CreateCoinUI(cam, transform, -5f).GetComponent<CoinUIControl>();
+        RefreshCoinUI();
         ShowUpdateNotice();
     }
 
@@ -207,6 +213,7 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         UncleBill.OpenStore();
 
         //로깅
+        if (onRated != null) onRated();
         DataContainer<Data.Root>.Data.gameData.record.isRated = true;
         DataContainer<Data.Root>.Data.gameData.SaveContext();
     }
@@ -219,6 +226,12 @@ public class MainSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
     {
         withAdLayout.SetActive(isAdOn);
         withoutAdLayout.SetActive(!isAdOn);
+    }
+
+    public void RefreshCoinUI()
+    {
+        if (coinUi != null)
+            coinUi.InvalidateCoinCount();
     }
 
 

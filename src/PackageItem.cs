@@ -3,7 +3,6 @@ using UnityEngine;
 
 using PriveLio.Diagnostics;
 
-using Data = Data_Latest;
 
 public class PackageItem : BMRecycler {
 
@@ -36,7 +35,7 @@ public class PackageItem : BMRecycler {
     Debugger.Assert(_packNum >= 0);
 
     packNum = _packNum;
-    pack = Data.DataContainer<Data.Root>.Data.packages[_packNum];
+    pack = DataContainer<Data.Root>.Data.packages[_packNum];
     // Cached so a click opens the pack at its last played level.
     lastLevelNum = pack.record.lastLevelIndex;
 
@@ -48,7 +47,7 @@ public class PackageItem : BMRecycler {
   public void UpdateItem() {
     Debugger.Assert(packNum >= 0);
 
-    Data.Package pack = Data.DataContainer<Data.Root>.Data.packages[packNum];
+    Data.Package pack = DataContainer<Data.Root>.Data.packages[packNum];
     lastLevelNum = pack.record.lastLevelIndex;
 
     SetupItemByState( pack.record.isLocked );
@@ -91,9 +90,9 @@ public class PackageItem : BMRecycler {
 
     // Packs with no star requirement open even if flagged locked.
     if(pack.needStarCount > 0 && pack.record.isLocked) {
-      if( Data.DataContainer<Data.Root>.Data.TotalStarCount < pack.needStarCount) {
+      if( DataContainer<Data.Root>.Data.TotalStarCount < pack.needStarCount) {
         // The popup gets the shortfall. Example: needing 30 stars with 22 earned passes 8.
-        int needStarCount = pack.needStarCount - Data.DataContainer<Data.Root>.Data.TotalStarCount;
+        int needStarCount = pack.needStarCount - DataContainer<Data.Root>.Data.TotalStarCount;
 
         Scene.ShowPopup("PackageLockPopup", needStarCount, OnCloseLockPopup);
       } else {

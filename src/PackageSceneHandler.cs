@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 
-using PriveLio.Memory;
 
 using Data;
 
-using MahjongSolitaireClassic;
 
 using UnityEngine;
 

@@ -20,6 +20,8 @@ public class PausePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	tk2dUIToggleButton soundToggle;
 	#endregion
 
+	public static event System.Action onClickHowToPlayAchieve;
+
 
 	#region DoDataExchange
 
@@ -107,6 +109,7 @@ public class PausePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	{
 		BMSoundHelper.Play("button_common");
 		Scene.ShowPopup("HowToPlayPopup");
+		if (onClickHowToPlayAchieve != null) onClickHowToPlayAchieve();
 	}
 
 	void OnClickSetting()

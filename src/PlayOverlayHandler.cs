@@ -37,6 +37,10 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 	Vector3 acquireRootOrigin;
 	Vector3 acquireRootStart;
 	float acquireOffsetZ;
+	CoinUIControl coinUi;
+
+	public static PlayOverlayHandler Instance;
+	public CoinUIControl GetCoinUI { get { return coinUi; } }
 	#endregion
 
 
@@ -44,6 +48,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 
 	void Awake()
 	{
+		Instance = this;
 		acquireRootOrigin = acquireRoot.localPosition;
 		// The hidden position keeps the original x but moves to y -2 and z -1; the appear and
 		// disappear tweens move between these two points.
@@ -65,6 +70,10 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 	public void OnEnterUIOveray(object param)
 	{
 		acquireRoot.localPosition = acquireRootStart;
+		if (Director.IS_DEPLOY_COIN_UI && coinUi == null)
+			coinUi = Director.instance.CreateCoinUI(cam, topUIRoot.transform, -5f).GetComponent<CoinUIControl>();
+		if (coinUi != null)
+			coinUi.InvalidateCoinCount();
 	}
 
 	public void OnLeaveUIOveray()

@@ -1,9 +1,7 @@
 using PriveLio.Context;
 using PriveLio.Diagnostics;
-using Context;
 using Data;
 using Holoville.HOTween;
-using Smart;
 using UnityEngine;
 
 /// <summary>
@@ -113,9 +111,9 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 
             StartGame(packNum, levelNum);
         }
-        else if (param != null && param is Level)
+        else if (param != null && param is Data.Level)
         {
-            Level lv = (Level)param;
+            Data.Level lv = (Data.Level)param;
 
             StartGame(lv);
         }
@@ -184,7 +182,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
     }
 
     //저장된 레벨로 시작하는 오버로드 스타트게임 메소드
-    private void StartGame(Level lv)
+    private void StartGame(Data.Level lv)
     {
         if (mahjong != null)
             Reset();
@@ -291,7 +289,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
     {
     }
 
-    private void PauseGame()
+    public void PauseGame()
     {
         // Only a running game is paused, so the PAUSE check below can never be reached.
         if (mahjong == null || mahjong.State != Mahjong.GameState.PLAY)
@@ -305,7 +303,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         controller.Pause();
     }
 
-    private void ResumeGame()
+    public void ResumeGame()
     {
         if (mahjong == null || mahjong.State != Mahjong.GameState.PAUSE)
             return;
@@ -678,7 +676,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
     private void SendContinueShowData()
     {
         Package package = DataContainer<Root>.Data.packages[mahjong.CurrentLevel.PackNumber];
-        Level level = package.levels[mahjong.CurrentLevel.LevelNumber];
+        Data.Level level = package.levels[mahjong.CurrentLevel.LevelNumber];
 
         // Counts every time the continue popup is shown, whatever the player chooses. It is
         // persisted before being logged.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PriveLio.Diagnostics;
 using PriveLio.Quest;
-using Data.GameData;
 using Data;
 
 /// <summary>

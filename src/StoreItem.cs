@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using PriveLio;
-using PriveLio.UI;
 using PriveLio.Store;
 
 /// <summary>
@@ -193,7 +192,7 @@ public class StoreItem : BMRecycler {
             case Type.PACK:
 
                 string packID = pack.display.ToLower();
-                CommonFunc.PurchasePackage( packID, (success) =>
+                CommonFunc.PurchasePackage( System.Array.FindIndex(DataContainer<Data.Root>.Data.packages, p => p.display.ToLower() == packID), (success) =>
 				{
 					if(success) {
 						Director.SetupPackages();

@@ -1,5 +1,7 @@
 using PriveLio;
 using PriveLio.Diagnostics;
+using Context = PriveLio.Context;
+using Store = PriveLio.Store;
 using Holoville.HOTween;
 using System;
 using System.Collections;
@@ -381,7 +383,7 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                 Scene.SendMessage<PackageSceneHandler>("UpdatePackageList");
                 break;
             case "LevelScene":
-                Scene.SendMessage<MainSceneHandler>("SwitchUIWithAd", false);
+                Scene.SendMessage<LevelSceneHandler>("SwitchUIWithAd", false);
                 break;
         }
     }

@@ -5,13 +5,6 @@ using System.Collections.Generic;
 
 using PriveLio.Diagnostics;
 
-public interface ITileListener {
-
-  void OnMatchTile(Tile tile, Tile other);
-  void OnChangeState(Tile tile, bool isMatchable);
-  void OnShuffle(Tile tile, int imgIndex);
-}
-
 public class Tile {
   public enum TileType { NONE, NORMAL, SEASON, FLOWER }
   public enum TileState { NONE, MATCHABLE, MATCHING, UNMATCHABLE, MATCHED }

@@ -5,11 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using PriveLio;
 using PriveLio.Diagnostics;
-using PriveLio.Helpers;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using Holoville.HOTween.Plugins;
-using JsonFx.Json;
 using Alpha.CameraExtention;
 using Data;
 
@@ -55,8 +53,10 @@ public class UIController : MonoBehaviour, IMahjongInterface
     public Action<int> onStarCountChanged;
     public Action<int> onUpdateMatchableCount;
     public Action<bool> onGameOver;
+    public static event Action onNoInputOverOneMinute;
 
     private Mahjong mahjong;
+    public Mahjong GetMahjong { get { return mahjong; } }
     private List<TileUI> tiles = new List<TileUI>();
     private TileUI selectedTile;
     private bool isHintOn;
@@ -75,6 +75,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
     private Vector3 boardRootOrigin;
     private int tutorialStep;
     private int matchEventCount;
+    private int noInputSeconds;
 
     #endregion // VARIABLES
 
@@ -449,6 +450,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
     private IEnumerator CoTimer()
     {
+        noInputSeconds = 0;
         // Play time saved from an earlier session is added once, then set to zero and saved again,
         // so a timer restart does not add it a second time.
         if (DataContainer<Root>.Data.gameData.record.savedPlayTime != 0)
@@ -477,6 +479,15 @@ public class UIController : MonoBehaviour, IMahjongInterface
                 if (onTimeChanged != null)
                 {
                     onTimeChanged(mahjong.PlayTime);
+                }
+
+                // A minute of play with no tile tap; the event comes before the saved flag, which
+                // the quest checks first.
+                if (++noInputSeconds == 60 && !DataContainer<Root>.Data.gameData.record.isNoInputAchieved)
+                {
+                    if (onNoInputOverOneMinute != null) onNoInputOverOneMinute();
+                    DataContainer<Root>.Data.gameData.record.isNoInputAchieved = true;
+                    DataContainer<Root>.Data.gameData.SaveContext();
                 }
             }
         }
@@ -541,7 +552,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
         // player works without one.
         if (tutorialStep < 3)
         {
-            mahjong.Hint();
+            mahjong.Hint(true);
         }
 
         tutorialStep ++;
@@ -810,6 +821,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
     {
         Debugger.Assert(tile != null);
         Debugger.Assert(mahjong != null);
+        noInputSeconds = 0;
 
         if (mahjong.State == Mahjong.GameState.PAUSE)
         {

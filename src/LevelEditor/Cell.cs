@@ -1,0 +1,9 @@
+namespace LevelEditor
+{
+	/// <summary>
+	/// A cell of the editor's board.
+	/// </summary>
+	public class Cell
+	{
+	}
+}

@@ -1,0 +1,76 @@
+using UnityEngine;
+
+namespace PriveLio
+{
+	/// <summary>
+	/// Platform start-up; Init runs once as the game starts, before anything reads BMPlatform.
+	/// </summary>
+	public static class Platform
+	{
+		#region Methods
+
+		public static void Init()
+		{
+			Context.BMPlatform.Init();
+		}
+		#endregion
+	}
+
+
+	/// <summary>
+	/// Platform facts the game branches on.
+	/// </summary>
+	public class PlatformContext
+	{
+		public enum StoreType
+		{
+			GooglePlay,
+			AmazonStore
+		}
+	}
+}
+
+
+namespace PriveLio.Context
+{
+	/// <summary>
+	/// The running platform: which store the build is for and whether this is the first start
+	/// after install.
+	/// </summary>
+	public static class BMPlatform
+	{
+		#region Variables (static)
+
+		/// <summary>
+		/// Set once the first start has begun, so every later start reads it.
+		/// </summary>
+		const string FIRST_RUN_KEY = "BMPlatform.firstRunDone";
+		#endregion
+
+
+		#region Properties
+
+		/// <summary>
+		/// True for the whole of the first start after install, false on every later one.
+		/// </summary>
+		public static bool isFirstRun { get; private set; }
+
+		public static PlatformContext.StoreType storeType
+		{
+			get { return PlatformContext.StoreType.GooglePlay; }
+		}
+		#endregion
+
+
+		#region Methods
+
+		internal static void Init()
+		{
+			isFirstRun = PlayerPrefs.GetInt(FIRST_RUN_KEY, 0) == 0;
+
+			PlayerPrefs.SetInt(FIRST_RUN_KEY, 1);
+			PlayerPrefs.Save();
+		}
+		#endregion
+	}
+}
