@@ -2,6 +2,7 @@
 // builder that makes the root object with its component and sets the few values a scene would hold.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static class Assets
@@ -27,6 +28,7 @@ public static class Assets
 		EngineHost.RegisterScene("Loading", () => Build("Loading", typeof(LoadingHandler)));
 		EngineHost.RegisterScene("Play", () => Build("Director", typeof(Director)));
 		EngineHost.RegisterScene("Splash", () => Build("Splash", typeof(Splash)));
+		EngineHost.RegisterPrefab("LevelEditor/Tile", () => Build("Tile", typeof(LevelEditor.Tile)));
 		foreach (string name in prefabs)
 		{
 			string prefab = name;
@@ -57,15 +59,148 @@ public static class Assets
 	}
 
 	/// <summary>
+	/// The child of that name (a serialized field's object).
+	/// </summary>
+	static GameObject Child(GameObject go, string name)
+	{
+		foreach (Transform child in go.transform)
+			if (child.name == name)
+				return child.gameObject;
+		return null;
+	}
+
+	/// <summary>
 	/// The values a scene or prefab would hold.
 	/// </summary>
 	static void Setup(GameObject go)
 	{
 		switch (go.name)
 		{
+		case "EditorOverlay":
+			// The palette's tile prefab; the list and its scroll sit in the part Space shows and hides.
+			GameObject palette = Child(go, "ui");
+			Child(go, "contents").transform.SetParent(palette.transform, false);
+			Child(go, "scroll").transform.SetParent(palette.transform, false);
+			UnityEngine.Object.Destroy(Child(go, "tileMold"));
+			typeof(EditorOverlayHandler).GetField("tileMold", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go.GetComponent<EditorOverlayHandler>(), Resources.Load("LevelEditor/Tile"));
+			break;
+		case "Tile":
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<tk2dUIItem>();
+			break;
 		case "TileUI":
 			go.AddComponent<BoxCollider>();
 			go.AddComponent<tk2dUIItem>();
+			break;
+		case "BlockMatch":
+			go.AddComponent<ParticleSystem>();
+			break;
+		case "PlayOverlay":
+			// The play screen's controller refers to the overlay the scene shows.
+			GameObject controller = GameObject.Find("PlayScene/controller");
+			if (controller != null)
+			{
+				GameObject blank = Child(controller, "playOverlay");
+				if (blank != null)
+				{
+					blank.SetActive(false);
+					UnityEngine.Object.Destroy(blank);
+				}
+				typeof(UIController).GetField("playOverlay", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller.GetComponent<UIController>(), go.GetComponent<PlayOverlayHandler>());
+			}
+			break;
+		case "QuestItem":
+			Child(go, "newBadge").AddComponent<tk2dSprite>().SetSprite("badge_new");
+			break;
+		case "QuestScene":
+			Child(go, "questNoticeBadge").AddComponent<tk2dSprite>().SetSprite("badge_new");
+			break;
+		case "DayItem":
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<tk2dUIItem>();
+			break;
+		case "DailyScene":
+			Child(go, "startBtnBlocker").AddComponent<tk2dSprite>().SetSprite("input_blocker");
+			Child(go, "startIcon").AddComponent<tk2dSprite>().SetSprite("icon_video");
+			Child(go, "rightBtn").AddComponent<tk2dSprite>().SetSprite("btn_right");
+			Child(go, "leftBtn").AddComponent<tk2dSprite>().SetSprite("btn_left");
+			break;
+		case "DailyPaint":
+			Child(go, "badge").AddComponent<tk2dSprite>().SetSprite("daily_complete_badge");
+			break;
+		case "ContinuePopup":
+			Child(go, "buttonsWithAd").AddComponent<tk2dSprite>().SetSprite("continue_btn_ad");
+			Child(go, "buttonsWithNoAd").AddComponent<tk2dSprite>().SetSprite("continue_btn_free");
+			break;
+		case "ClearPopup":
+			Child(go, "bestBadge").GetComponent<tk2dSprite>().SetSprite("clear_best_badge");
+			Child(go, "nextBtn").AddComponent<tk2dSprite>().SetSprite("clear_btn_next");
+			Child(go, "exitBtn").AddComponent<tk2dSprite>().SetSprite("clear_btn_exit");
+			break;
+		case "HowToPlayPopup":
+			tk2dUIScrollPage help = Child(go, "pager").GetComponent<tk2dUIScrollPage>();
+			GameObject pages = new GameObject("pages");
+			pages.transform.SetParent(help.transform, false);
+			help.customPages = new GameObject[4];
+			for (int i = 0; i < help.customPages.Length; i++)
+			{
+				help.customPages[i] = new GameObject("page" + i);
+				help.customPages[i].transform.SetParent(pages.transform, false);
+				help.customPages[i].transform.localPosition = new Vector3(i * help.PageGap, 0f, 0f);
+				help.customPages[i].AddComponent<tk2dSprite>().SetSprite("howtoplay_" + (i + 1));
+			}
+			help.PageCount = help.customPages.Length;
+			Child(go, "rightBtn").AddComponent<tk2dSprite>().SetSprite("btn_right");
+			Child(go, "leftBtn").AddComponent<tk2dSprite>().SetSprite("btn_left");
+			break;
+		case "MainScene":
+			Child(go, "startBtn").AddComponent<BoxCollider>();
+			Child(go, "withAdLayout").AddComponent<tk2dSprite>().SetSprite("main_layout_ad");
+			Child(go, "withoutAdLayout").AddComponent<tk2dSprite>().SetSprite("main_layout_noad");
+			break;
+		case "PackageItem":
+			Child(go, "starCount").transform.SetParent(Child(go, "starCountRoot").transform, false);
+			Child(go, "unlockConditionText").transform.SetParent(Child(go, "unlockCondition").transform, false);
+			Child(go, "completeStateText").transform.SetParent(Child(go, "completeState").transform, false);
+			Child(go, "locked").AddComponent<tk2dSprite>().SetSprite("package_lock");
+			Child(go, "badge").AddComponent<tk2dSprite>().SetSprite("badge_new");
+			break;
+		case "PackageLockPopup":
+			Child(go, "rightText").AddComponent<tk2dTextMesh>();
+			break;
+		case "StorePopup":
+			// The counter keeps to its camera's corner; the tabs are named for their lists, the first one on.
+			Child(go, "coinUI").AddComponent<tk2dCameraAnchor>();
+			Child(go, "packageTap").name = "Package";
+			Child(go, "bundleTap").name = "Bundle";
+			Child(go, "coinTap").name = "Coin";
+			Child(go, "Bundle").GetComponent<tk2dUIToggleButton>().IsOn = false;
+			Child(go, "Coin").GetComponent<tk2dUIToggleButton>().IsOn = false;
+			break;
+		case "CoinGetAnim":
+			go.AddComponent<tk2dSprite>().SetSprite("coin_get");
+			break;
+		case "LevelScene":
+			tk2dUIScrollPage pager = Child(go, "pager").GetComponent<tk2dUIScrollPage>();
+			pager.packageWidth = 3;
+			pager.packageHeight = 4;
+			typeof(tk2dUIScrollPage).GetField("levelPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pager, "LevelItem");
+			Child(go, "rightBtn").AddComponent<tk2dSprite>().SetSprite("btn_right");
+			Child(go, "leftBtn").AddComponent<tk2dSprite>().SetSprite("btn_left");
+			Child(go, "blocker").AddComponent<tk2dSprite>().SetSprite("input_blocker");
+			break;
+		case "LevelItem":
+			go.AddComponent<BoxCollider>();
+			break;
+		case "PlayScene":
+			// The HUD parts the settings switch hold their texts.
+			Child(go, "playTime").transform.SetParent(Child(go, "timerRoot").transform, false);
+			Child(go, "remainCount").transform.SetParent(Child(go, "leftTileRoot").transform, false);
+			Child(go, "missionText").transform.SetParent(Child(go, "goalRoot").transform, false);
+			// The tutorial's text and its backing sit under the root the tutorial shows and hides.
+			GameObject tutorial = Child(go, "controller");
+			Child(tutorial, "tutorialText").transform.SetParent(Child(tutorial, "tutorialTextRoot").transform, false);
+			Child(tutorial, "tutorialTextBg").transform.SetParent(Child(tutorial, "tutorialTextRoot").transform, false);
 			break;
 		}
 	}

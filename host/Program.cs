@@ -19,8 +19,11 @@ public static class Program
 		EngineHost.Configure(AppContext.BaseDirectory, data, version);
 		Assets.Register();
 
+		// The start passes through its Unity scenes in a few frames: each screen met is printed.
+		EngineHost.Frame += PrintStart;
 		EngineHost.LoadScene("Empty");
 		EngineHost.Tick(2f);
+		EngineHost.Frame -= PrintStart;
 
 		string line;
 		while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
@@ -38,6 +41,19 @@ public static class Program
 			EngineHost.SendApplicationQuit();
 		Console.WriteLine("[host] ended");
 		return 0;
+	}
+
+	static string startScreen;
+
+	/// <summary>
+	/// The Unity scene's root objects and the UI texts shown, when they change.
+	/// </summary>
+	static void PrintStart()
+	{
+		string screen = string.Join(" ", EngineHost.Roots.Where(r => r.activeInHierarchy && !r.name.StartsWith("_")).Select(r => r.name))
+			+ string.Concat(Shown<UnityEngine.UI.Text>().Select(t => " \"" + t.text + "\""));
+		if (screen != startScreen)
+			Console.WriteLine("[host] start: " + (startScreen = screen));
 	}
 
 	static string Setting(string[] args, string flag, string env)
@@ -60,6 +76,7 @@ public static class Program
 		case "pause": EngineHost.SendApplicationPause(true); break;
 		case "resume": EngineHost.SendApplicationPause(false); break;
 		case "scene": Scene.ChangeTo(cmd[1], cmd.Skip(2).Select(Arg).ToArray()); break;
+		case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(cmd[1]); break;
 		case "popup": Scene.ShowPopup(cmd[1], cmd.Length > 2 ? PopupArg(cmd[1], cmd[2]) : null, r => Console.WriteLine("[host] " + cmd[1] + " closed: " + (r ?? "null"))); break;
 		case "overlay": Scene.ShowOverlay(cmd[1], null); break;
 		case "show": Show(); return;
@@ -121,6 +138,11 @@ public static class Program
 			return;
 		}
 		tile.OnClickTile(tile.GetComponent<tk2dUIItem>());
+		// A blocked tile and the tiles that block it shake for a moment.
+		EngineHost.Tick();
+		string shaking = string.Join(", ", Shown<TileUI>().Where(t => Mathf.Abs(t.transform.localRotation.z) > 0.001f).Select(t => t.X + " " + t.Y + " " + t.Z));
+		if (shaking.Length > 0)
+			Console.WriteLine("[host] shaking: " + shaking);
 	}
 
 	static void TapItem(string typeName, int index, string method)
@@ -131,9 +153,19 @@ public static class Program
 			Console.WriteLine("[host] no " + typeName + " " + index);
 			return;
 		}
+		// A switched-off collider takes no touch.
+		Collider hit = item.GetComponent<Collider>();
+		if (hit != null && !hit.enabled)
+		{
+			Console.WriteLine("[host] " + typeName + " " + index + " takes no touch");
+			return;
+		}
 		MethodInfo info = item.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 			.FirstOrDefault(m => method != null ? m.Name == method : m.Name.StartsWith("OnClick"));
-		Invoke(item, info, item.gameObject);
+		if (info == null && item.GetComponent<tk2dUIItem>() != null)
+			item.GetComponent<tk2dUIItem>().SimulateClick();
+		else
+			Invoke(item, info, item.gameObject);
 	}
 
 	static void Invoke(MonoBehaviour behaviour, MethodInfo info, GameObject argSource)
@@ -191,16 +223,23 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Prints the board's tiles: grid position, layer, face and whether they can be picked.
+	/// Prints the camera zoom and where the board sits, then the tiles: grid position, layer, face, whether they can be picked, hinted, selected and dimmed.
 	/// </summary>
 	static void Board()
 	{
 		FieldInfo tileField = typeof(TileUI).GetField("tile", BindingFlags.Instance | BindingFlags.NonPublic);
+		FieldInfo maskField = typeof(TileUI).GetField("mask", BindingFlags.Instance | BindingFlags.NonPublic);
+		FieldInfo selectedField = typeof(TileUI).GetField("isSelected", BindingFlags.Instance | BindingFlags.NonPublic);
+		foreach (UIController controller in Shown<UIController>())
+		{
+			Vector3 at = ((Transform)typeof(UIController).GetField("boardRoot", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller)).localPosition;
+			Console.WriteLine("camera zoom " + controller.tk2dCam.ZoomFactor.ToString("0.00") + ", board at " + at.x.ToString("0.00") + " " + at.y.ToString("0.00"));
+		}
 		foreach (TileUI ui in Shown<TileUI>().OrderBy(t => t.Z).ThenBy(t => t.Y).ThenBy(t => t.X))
 		{
 			Tile tile = (Tile)tileField.GetValue(ui);
 			Console.WriteLine("tile " + ui.X + " " + ui.Y + " " + ui.Z + " face " + tile.ImageIndex + " " + tile.State
-				+ (ui.IsHintOn ? " hint" : ""));
+				+ (ui.IsHintOn ? " hint" : "") + ((bool)selectedField.GetValue(ui) ? " selected" : "") + (!ui.IsHintOn && ((Component)maskField.GetValue(ui)).gameObject.activeSelf ? " dim" : ""));
 		}
 	}
 	#endregion

@@ -31,8 +31,7 @@ public class DailyFailPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
 			PriveLio.Diagnostics.Debugger.Assert(data.Length == 2);
 			clearTime = (float)data[0];
 			Level lowParam = (Level)data[1];
-			// The record is read from packages, not dailyPacks.
-			Data.Level mLevel = DataContainer<Root>.Data.packages[lowParam.PackNumber].levels[lowParam.LevelNumber];
+			Data.Level mLevel = DataContainer<Root>.Data.dailyPacks[lowParam.PackNumber].levels[lowParam.LevelNumber];
 			bestTime = mLevel.@record.bestTime;
 			
 			clearTimeText.text = CommonFunc.FloatToTimeFormat(clearTime);

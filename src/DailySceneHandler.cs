@@ -122,6 +122,10 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
     {
         DayItem day = dayItems[Index];
 
+        // A day past the pack's levels (the 31st) has no puzzle to pick.
+        if (day.Level == null)
+            return;
+
         OnClickDay(day);
     }
 

@@ -24,6 +24,7 @@ public class Level
 	private int brightStarCount;
 	private bool isTimeMileStonePassed;
 	private bool hasItemUsed;
+	private bool isDaily;
 
 	#region static values
 	/// <summary>
@@ -45,15 +46,17 @@ public class Level
 	public System.Action<int> onStarCountChanged;
 
 	#region CONSTRUCTOR
-	public Level (int _packNum, int _levelNum, ITileListener _listener)
+	public Level (int _packNum, int _levelNum, ITileListener _listener, bool _isDaily = false)
 	{
 		Debugger.Assert (_packNum >= 0);
 		Debugger.Assert (_levelNum >= 0);
 		packNum = _packNum;
 		levelNum = _levelNum;
 		brightStarCount = 3;
+		isDaily = _isDaily;
 
-		Data.Level level = DataContainer<Data.Root>.Data.packages[_packNum].levels[_levelNum];
+		// A daily puzzle is day _levelNum of month _packNum in the daily packs.
+		Data.Level level = isDaily ? DataContainer<Data.Root>.Data.dailyPacks[_packNum].levels[_levelNum] : DataContainer<Data.Root>.Data.packages[_packNum].levels[_levelNum];
 		isTimeMileStonePassed = false;
 		hasItemUsed = false;
 
@@ -94,7 +97,7 @@ public class Level
 		brightStarCount = DataContainer<Data.Root>.Data.gameData.record.savedStarCount;
 		// Resuming a saved game restores the star count and whether the time goal had already been
 		// missed.
-		isTimeMileStonePassed = playTime > lv.time;
+		isTimeMileStonePassed = playTime >= lv.time;
 		hasItemUsed = false;
 
 		//  generateRandomTileSet //
@@ -134,6 +137,7 @@ public class Level
 	public int BrightStarCount { get { return brightStarCount; } }
 	public bool IsTimeMileStonePassed { get { return isTimeMileStonePassed; } }
 	public bool HasItemUsed { get { return hasItemUsed; } }
+	public bool IsDaily { get { return isDaily; } }
 	#endregion
 
 	#region PRIVATE METHOD

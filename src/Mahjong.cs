@@ -57,10 +57,10 @@ public class Mahjong : ITileListener {
   public static event System.Action onUseFirstShuffle;
   public static event System.Action onUseShuffleTenTimes;
   
-  public Mahjong( int _packNum, int _levelNum, IMahjongInterface _listener) {
+  public Mahjong( int _packNum, int _levelNum, IMahjongInterface _listener, bool _isDaily = false) {
 
     listener = _listener;
-    currentLevel = new Level(_packNum, _levelNum, this);
+    currentLevel = new Level(_packNum, _levelNum, this, _isDaily);
     currentLevel.onStarCountChanged += OnStarCountChanged;
 
     SetupGame();
@@ -126,6 +126,11 @@ public class Mahjong : ITileListener {
 
     // A board with no free pair is not saved, so a reload never starts stuck.
     if (GetMatchablePairCount() == 0) {
+      return;
+    }
+
+    // A daily puzzle is not saved: a saved board resumes as a level of the packs.
+    if (currentLevel.IsDaily) {
       return;
     }
 

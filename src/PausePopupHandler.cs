@@ -37,6 +37,8 @@ public class PausePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 	public void OnEnterPopup(object param)
 	{
 		BMSoundHelper.Play("popup_in");
+		ToggleMusicButton();
+		ToggleSoundButton();
 	}
 
 	public void OnLeavePopup()

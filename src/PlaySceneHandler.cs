@@ -70,6 +70,9 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
     // 튜토리얼 진행중 여부
     private bool isOnTutorial;
 
+    // Whether the board is a daily puzzle
+    private bool isDaily;
+
     private Mahjong mahjong;
 
     // 에디터 모드인지
@@ -100,11 +103,13 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         SetAutoZoomToggle();
 
         // The param shape picks the start path: a two-element object[] {pack, level} starts a
-        // fresh level, and a Level resumes a saved board. Any other value starts nothing.
+        // fresh level, {month, day, true} a daily puzzle, and a Level resumes a saved board. Any
+        // other value starts nothing.
+        isDaily = param is object[] && ((object[])param).Length == 3;
         if (param != null && param is object[])
         {
             object[] parms = (object[])param;
-            Debugger.Assert(parms.Length == 2);
+            Debugger.Assert(parms.Length == 2 || isDaily);
 
             int packNum = (int)parms[0];
             int levelNum = (int)parms[1];
@@ -161,7 +166,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
             Reset();
 
         //처음 패키지가 열려 있고 튜토리얼을 하지 않았으면 튜토리얼
-        if (packNum == 0 && levelNum == 0 && !DataContainer<Root>.Data.gameData.record.isTutorialClear)
+        if (!isDaily && packNum == 0 && levelNum == 0 && !DataContainer<Root>.Data.gameData.record.isTutorialClear)
         {
             isOnTutorial = true;
             Scene.SendMessage<PlayOverlayHandler>("SwitchUI", true);
@@ -176,7 +181,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         // controller events such as onGameStart.
         SetupController();
 
-        mahjong = new Mahjong(packNum, levelNum, controller);
+        mahjong = new Mahjong(packNum, levelNum, controller, isDaily);
 
         SetupGame();
     }
@@ -354,6 +359,11 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         else if (strResult == "Exit")
         {
             DWATTHelper.endStageEvent(false);
+            if (isDaily)
+            {
+                OnCloseDailyPopup(strResult);
+                return;
+            }
             Director.BuildLevelMeshDic(mahjong.CurrentLevel.PackNumber,
                 () => { Scene.ChangeTo("LevelScene", mahjong.CurrentLevel.PackNumber, mahjong.CurrentLevel.LevelNumber); });
         }
@@ -492,25 +502,37 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         SetMissionText();
     }
 
+    /// <summary>
+    /// The played pack's name; a daily puzzle's is its month's.
+    /// </summary>
+    private string PackDisplay
+    {
+        get
+        {
+            if (isDaily)
+                return CommonFunc.GetDailyMonth(mahjong.CurrentLevel.PackNumber).ToString("MMMM");
+
+            return DataContainer<Root>.Data.packages[mahjong.CurrentLevel.PackNumber].display;
+        }
+    }
+
     private void SendStageStartEvent()
     {
-        Package package = DataContainer<Root>.Data.packages[mahjong.CurrentLevel.PackNumber];
         int stage = mahjong.CurrentLevel.LevelNumber;
         // Unlike the label, the analytics name keeps the zero-based number, so the same level is
         // logged as "A_0".
-        string stageFullName = string.Format("{0}_{1}", package.display, stage);
+        string stageFullName = string.Format("{0}_{1}", PackDisplay, stage);
 
         DWATTHelper.startStageEvent(stageFullName);
     }
 
     private void SetLevelInfoText()
     {
-        Package package = DataContainer<Root>.Data.packages[mahjong.CurrentLevel.PackNumber];
         // LevelNumber is zero-based, so the display is one-based. For example, level 0 of a pack
         // shown as "A" reads "A-1".
         int levelNum = mahjong.CurrentLevel.LevelNumber+1;
 
-        string levelInfoText = string.Format("{0}-{1}", package.display, levelNum);
+        string levelInfoText = string.Format("{0}-{1}", PackDisplay, levelNum);
 
         matchablePair.text = levelInfoText;
     }
@@ -622,6 +644,14 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
             mahjong.CurrentLevel,
             mahjong.HintUsed,
             mahjong.ShuffleUsed };
+
+        // A daily puzzle ends in its own popups, which take {time, level}.
+        if (isDaily)
+        {
+            DWATTHelper.endStageEvent(isWin);
+            Scene.ShowPopup(isWin ? "DailyClearPopup" : "DailyFailPopup", new object[] { mahjong.PlayTime, mahjong.CurrentLevel }, OnCloseDailyPopup);
+            return;
+        }
 
         if (isWin)
         {
@@ -745,6 +775,18 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         return result;
     }
 
+    /// <summary>
+    /// Replay plays the same day again; any other result returns to DailyScene on the played
+    /// month and day.
+    /// </summary>
+    private void OnCloseDailyPopup(object obj)
+    {
+        if ((string)obj == "Replay")
+            RestartGame();
+        else
+            Scene.ChangeTo("DailyScene", DailySceneHandler.PrevScene.PLAY, mahjong.CurrentLevel.PackNumber, mahjong.CurrentLevel.LevelNumber);
+    }
+
     private void OnCloseFailPopup(object obj)
     {
         string popupResult = (string)obj;
@@ -756,7 +798,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         else if (popupResult == "Close")
         {
             Director.BuildLevelMeshDic(mahjong.CurrentLevel.PackNumber,
-                () => { Scene.ChangeTo("LevelScene", mahjong.CurrentLevel.PackNumber); });
+                () => { Scene.ChangeTo("LevelScene", mahjong.CurrentLevel.PackNumber, mahjong.CurrentLevel.LevelNumber); });
         }
     }
 }

@@ -146,6 +146,9 @@ public class UIController : MonoBehaviour, IMahjongInterface
         {
             onGameStart();
         }
+
+        if (onUpdateMatchableCount != null)
+            onUpdateMatchableCount(mahjong.GetMatchablePairCount());
     }
 
     private float GetZoomFactor()
@@ -692,6 +695,9 @@ public class UIController : MonoBehaviour, IMahjongInterface
         // OnShuffle cannot be seen.
         mahjong.Shuffle();
 
+        if (onUpdateMatchableCount != null)
+            onUpdateMatchableCount(mahjong.GetMatchablePairCount());
+
         for (int i = 0; i <= totalLayer; i++)
         {
             shuffleTiles = tiles.FindAll(t => t.LayerIndex == i &&
@@ -1004,6 +1010,9 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
     public void OnMatchTile(Vector3 tilePos, Vector3 tile2Pos)
     {
+        if (onUpdateMatchableCount != null)
+            onUpdateMatchableCount(mahjong.GetMatchablePairCount());
+
         StartCoroutine(CoMatchedTile(tilePos, tile2Pos));
     }
 

@@ -1,0 +1,226 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace Mahjong.Tests
+{
+	/// <summary>
+	/// Job 17 (daily puzzles). DailyScene is opened by name; its pages are this year's months, one
+	/// puzzle a day up to the 30th, and a day's faces are dealt at random, so the board is played by
+	/// reading `board` between taps.
+	/// </summary>
+	public class DailyTests
+	{
+		static readonly DateTime Today = DateTime.Today;
+
+		/// <summary>
+		/// The day played as "today": the 31st has no puzzle, so then the 30th (a past day) is played.
+		/// </summary>
+		static readonly int Day = Math.Min(Today.Day, 30);
+
+		static readonly string TodayBadge = Day == Today.Day ? "badge_gold" : "badge_silver";
+
+		static string MonthName(int month)
+		{
+			return CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(month);
+		}
+
+		/// <summary>
+		/// The host driven one command at a time: each command's printout runs up to the answer to
+		/// an unknown command sent after it.
+		/// </summary>
+		sealed class Player : IDisposable
+		{
+			readonly Process process;
+
+			public Player(Game game)
+			{
+				process = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --data \"" + game.DataPath + "\"")
+				{
+					RedirectStandardInput = true,
+					RedirectStandardOutput = true,
+					UseShellExecute = false,
+				});
+			}
+
+			public string Do(params string[] commands)
+			{
+				var output = new StringBuilder();
+				foreach (string command in commands)
+				{
+					process.StandardInput.Write(command + "\nmark\n");
+					process.StandardInput.Flush();
+					string line;
+					while ((line = process.StandardOutput.ReadLine()) != null && line != "[host] unknown command mark")
+						output.AppendLine(line);
+				}
+				return output.ToString();
+			}
+
+			static int Group(string face)
+			{
+				int f = int.Parse(face);
+				return f >= 35 && f <= 38 ? 35 : f >= 39 && f <= 42 ? 39 : f;
+			}
+
+			/// <summary>
+			/// Taps free pairs of one face (any season with any season, any flower with any flower)
+			/// until the board is empty and the end shows; a board left with no free pair is replayed.
+			/// </summary>
+			public void Win()
+			{
+				while (true)
+				{
+					string[][] tiles = Do("board").Split('\n').Where(l => l.StartsWith("tile ")).Select(l => l.Split(' ')).ToArray();
+					if (tiles.All(t => t[6] == "MATCHING" || t[6] == "MATCHED"))
+						break;
+					string[][] free = tiles.Where(t => t[6] == "MATCHABLE").ToArray();
+					string[][] pair = free.SelectMany(a => free.Where(b => b != a && Group(b[5]) == Group(a[5])).Select(b => new[] { a, b })).FirstOrDefault();
+					if (pair == null)
+						Do("wait 2", "tap OnClickReplay");
+					else
+						Do("tile " + string.Join(" ", pair[0].Skip(1).Take(3)), "tile " + string.Join(" ", pair[1].Skip(1).Take(3)));
+				}
+				Do("wait 2");
+			}
+
+			public void Dispose()
+			{
+				process.StandardInput.Close();
+				process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+				process.Dispose();
+			}
+		}
+
+		[Fact]
+		public void PlayTodayWinShowsDailyClearPopupAndCloseReturnsWithTheDayCleared()
+		{
+			using (var game = new Game())
+			using (var player = new Player(game))
+			{
+				string month = MonthName(Today.Month);
+				string entered = player.Do("scene DailyScene", Day == Today.Day ? "show" : "item DayItem 29", "show");
+				Assert.Contains("DailyScene/monthName: " + month, entered);
+				Assert.DoesNotContain("startBtnBlocker", entered);
+
+				player.Do("tap OnClickPlay");
+				Assert.Contains("PlayScene/matchablePair: " + month + "-" + Day, player.Do("show"));
+
+				player.Win();
+				string clear = player.Do("show");
+				Assert.Contains("popups: DailyClearPopup", clear);
+				Assert.Contains("DailyClearPopup/pieceImage: DAILY" + (Today.Month - 1) + "/" + (Day - 1), clear);
+				Assert.Matches(@"DailyClearPopup/clearTimeText: 00:\d\d", clear);
+				Assert.Matches(@"DailyClearPopup/bestTimeText: 00:\d\d", clear);
+
+				string back = player.Do("tap OnClickClose", "show");
+				Assert.Contains("scene: DailyScene", back);
+				Assert.Contains("DailyScene/monthName: " + month, back);
+				Assert.Contains("DayItem/clearMark: " + TodayBadge, back);
+				Assert.Contains("DailyPiece/pieceImage: DAILY" + (Today.Month - 1) + "/" + (Day - 1), back);
+				Assert.Contains("DailyScene/startText: Replay!", back);
+			}
+		}
+
+		[Fact]
+		public void PagesAreThisYearsMonthsWithTheirDaysAndPiecesPastTheMonthShown()
+		{
+			using (var game = new Game())
+			using (var player = new Player(game))
+			{
+				player.Do("scene DailyScene");
+				player.Do(Enumerable.Repeat("tap OnClickLeft", Today.Month - 1).ToArray());
+				for (int month = 1; month <= 12; month++)
+				{
+					string page = player.Do("show", "tap OnClickRight");
+					int days = DateTime.DaysInMonth(Today.Year, month);
+					Assert.Contains("DailyScene/monthName: " + MonthName(month), page);
+					Assert.Contains("DailyScene/yearTxt: " + Today.Year, page);
+					Assert.Equal(days, page.Split('\n').Count(l => l.Contains("DayItem/dayText")));
+					// Pieces 29 and 30 need no clear in a shorter month; the others stay locked.
+					Assert.Equal(Math.Max(0, 30 - days), page.Split('\n').Count(l => l.Contains("DailyPiece/pieceImage")));
+					Assert.Equal(month > 1, page.Contains("DailyScene/leftBtn"));
+					Assert.Equal(month < 12, page.Contains("DailyScene/rightBtn"));
+				}
+			}
+		}
+
+		[Fact]
+		public void TodayIsPickedOnEntryPastDaysPlayAfterAVideoLaterDaysTakeNoTouch()
+		{
+			using (var game = new Game())
+			using (var player = new Player(game))
+			{
+				string entered = player.Do("scene DailyScene", "show");
+				if (Today.Day <= 30)
+				{
+					Assert.DoesNotContain("startIcon", entered);
+					// Picking the picked day again drops it: Play is blocked and does nothing.
+					string dropped = player.Do("item DayItem " + (Today.Day - 1), "tap OnClickPlay", "show");
+					Assert.Contains("DailyScene/startBtnBlocker: input_blocker", dropped);
+					Assert.Contains("scene: DailyScene", dropped);
+				}
+
+				// A later day: tomorrow, else next month's 1st.
+				if (Today.Day < 30)
+					Assert.Contains("takes no touch", player.Do("item DayItem " + Today.Day));
+				else if (Today.Month < 12)
+					Assert.Contains("takes no touch", player.Do("tap OnClickRight", "item DayItem 0", "tap OnClickLeft"));
+
+				// A past day: this month's 1st, else last month's.
+				if (Today.Day == 1 && Today.Month == 1)
+					return;
+				DateTime past = new DateTime(Today.Year, Today.Day > 1 ? Today.Month : Today.Month - 1, 1);
+				if (past.Month < Today.Month)
+					player.Do("tap OnClickLeft");
+				string picked = player.Do("item DayItem 0", "show");
+				Assert.Contains("DailyScene/startIcon: icon_video", picked);
+				Assert.DoesNotContain("startBtnBlocker", picked);
+				string played = player.Do("tap OnClickPlay", "show");
+				Assert.Contains("[ads] rewarded video 'videoReward' watched to the end", played);
+				Assert.Contains("PlayScene/matchablePair: " + MonthName(past.Month) + "-" + past.Day, played);
+			}
+		}
+
+		[Fact]
+		public void ClearOnTheDayIsGoldOthersSilverAndTheLastDayOfAMonthCompletesItOnce()
+		{
+			using (var game = new Game())
+			{
+				// Every other puzzle of this month is already cleared.
+				Directory.CreateDirectory(game.DataPath);
+				File.WriteAllText(Path.Combine(game.DataPath, "PlayerPrefs.txt"), string.Concat(Enumerable.Range(0, 30).Where(d => d != Day - 1)
+					.Select(d => string.Format("s\tdaily_{0}_{1}\t{{\"clearCount\":1,\"key\":\"daily_{0}_{1}\"}}\n", Today.Month - 1, d))));
+				using (var player = new Player(game))
+				{
+					player.Do("scene DailyScene", Day == Today.Day ? "show" : "item DayItem 29", "tap OnClickPlay");
+					player.Win();
+					Assert.Contains("popups: DailyClearPopup > DailyPackageClearPopup", player.Do("show"));
+
+					string back = player.Do("tap OnClickOK", "tap OnClickClose", "show");
+					Assert.Contains("DailyPaint/badge: daily_complete_badge", back);
+					Assert.Contains("DayItem/clearMark: " + TodayBadge, back);
+					Assert.Equal(Day == Today.Day ? Day - 1 : 30, back.Split('\n').Count(l => l.Contains("clearMark: badge_silver")));
+
+					// A month is completed once.
+					player.Do("tap OnClickPlay");
+					player.Win();
+					string again = player.Do("show");
+					Assert.Contains("popups: DailyClearPopup", again);
+					Assert.DoesNotContain("DailyPackageClearPopup", again);
+				}
+				using (var player = new Player(game))
+				{
+					string later = player.Do("scene DailyScene", "show");
+					Assert.Contains("DayItem/clearMark: " + TodayBadge, later);
+					Assert.Contains("DailyPaint/badge: daily_complete_badge", later);
+				}
+			}
+		}
+	}
+}
