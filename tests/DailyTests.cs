@@ -137,7 +137,7 @@ namespace Mahjong.Tests
 				player.Do(Enumerable.Repeat("tap OnClickLeft", Today.Month - 1).ToArray());
 				for (int month = 1; month <= 12; month++)
 				{
-					string page = player.Do("show", "tap OnClickRight");
+					string page = player.Do("show");
 					int days = DateTime.DaysInMonth(Today.Year, month);
 					Assert.Contains("DailyScene/monthName: " + MonthName(month), page);
 					Assert.Contains("DailyScene/yearTxt: " + Today.Year, page);
@@ -146,6 +146,10 @@ namespace Mahjong.Tests
 					Assert.Equal(Math.Max(0, 30 - days), page.Split('\n').Count(l => l.Contains("DailyPiece/pieceImage")));
 					Assert.Equal(month > 1, page.Contains("DailyScene/leftBtn"));
 					Assert.Equal(month < 12, page.Contains("DailyScene/rightBtn"));
+					// A 31st has no puzzle.
+					if (days == 31)
+						Assert.Contains("DayItem 30 takes no touch", player.Do("item DayItem 30"));
+					player.Do("tap OnClickRight");
 				}
 			}
 		}

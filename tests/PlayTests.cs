@@ -165,7 +165,9 @@ namespace Mahjong.Tests
 				Assert.Contains("remainCount: 1\n", s[0]);
 				Assert.Contains("missionText: No Items\\n& In 00:30", s[0]);
 				Assert.Matches(@"playTime: 00:0[0-3]\n", s[0]);
-				Assert.Equal("face 5 MATCHABLE,face 39 UNMATCHABLE,face 12 UNMATCHABLE", string.Join(",", new[] { "1 0 1", "3 0 1", "2 0 0" }.Select(k => "face " + Board(boards[0])[k].Replace(" dim", ""))));
+				Assert.Equal("1 0 1:5 11 0 1:5 2 0 0:12 3 0 1:39 4 0 0:21 5 0 1:35 6 0 0:21 7 0 1:37 8 0 0:12 9 0 1:41",
+					string.Join(" ", Board(boards[0]).OrderBy(t => t.Key).Select(t => t.Key + ":" + t.Value.Split(' ')[0])));
+				Assert.Equal(new[] { "1 0 1", "11 0 1" }, Board(boards[0]).Where(t => t.Value.Contains(" MATCHABLE")).Select(t => t.Key).OrderBy(k => k));
 				Assert.Equal("5 MATCHABLE selected", Board(boards[1])["1 0 1"]);
 				string shaking = Regex.Match(output, @"\[host\] shaking: (.*)").Groups[1].Value;
 				Assert.Equal(new[] { "1 0 1", "3 0 1", "5 0 1" }, shaking.Split(", ").OrderBy(k => k));

@@ -72,7 +72,9 @@ namespace Mahjong.Tests
 			using (var game = new Game())
 			{
 				string output = game.Run("load Splash", "show");
-				Assert.Matches(@"indicator on\n(.*\n)*\[ads\] ads started\n(.*\n)*Mahjong : Initialze Complete", output.Substring(output.IndexOf("[ads] no interstitial")));
+				// After the first start: the indicator, then Play's Director starts the game again.
+				string splash = output.Substring(output.IndexOf("LoadCompleteTime"));
+				Assert.Matches(@"indicator on\n(.*\n)*\[ads\] ads started\n(.*\n)*.*Initialze Complete\n(.*\n)*scene: PlayScene", splash);
 			}
 		}
 

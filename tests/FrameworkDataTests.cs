@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+namespace Mahjong.Tests
+{
+	/// <summary>
+	/// The framework and data rules the jobs rest on: Scene, the pool and the pager (in process, on
+	/// screens of their own), the star totals and the shop catalog.
+	/// </summary>
+	[Collection("Engine")]
+	public class FrameworkDataTests
+	{
+		static readonly List<string> log = new List<string>();
+
+		static string Text(object param)
+		{
+			return param == null ? "null" : param is object[] ? "[" + string.Join(",", (object[])param) + "]" : param.ToString();
+		}
+
+		/// <summary>
+		/// A scene or popup that writes what it is told into the log; a popup closes itself on Escape.
+		/// </summary>
+		class Probe : MonoBehaviour, IGameScene, IPopupWnd
+		{
+			void Awake() { log.Add("awake"); }
+			public void DoDataExchange() { }
+			public void OnEnterScene(object param) { log.Add(name + " enter " + Text(param)); }
+			public void OnLeaveScene() { log.Add(name + " leave"); }
+			public void OnEnterPopup(object param) { log.Add(name + " open " + Text(param)); }
+			public void OnLeavePopup() { log.Add(name + " close"); }
+
+			void OnEscape()
+			{
+				log.Add(name + " escape");
+				if (Scene.IsPopupOpen(name))
+					Scene.ClosePopup(name, "back");
+			}
+		}
+
+		/// <summary>
+		/// The screen holding a pager: 2 x 2 slots a page, ten levels.
+		/// </summary>
+		class Pages : MonoBehaviour, IScrollLevel
+		{
+			public void OnChangedPage(tk2dUIScrollPage pager, GameObject page, int index) { log.Add("changed " + index); }
+			public void OnUpdatePage(tk2dUIScrollPage pager, GameObject page, int index) { log.Add("page " + index); }
+			void OnCompleteSwipe() { log.Add("swiped"); }
+
+			public void OnUpdateLevel(tk2dUIScrollPage pager, GameObject level, int page, int index, out bool enable)
+			{
+				enable = index < 10;
+				log.Add("level " + index);
+			}
+		}
+
+		static string Drain()
+		{
+			string text = string.Join("; ", log);
+			log.Clear();
+			return text;
+		}
+
+		static GameObject Build(string name, Type type)
+		{
+			var go = new GameObject(name);
+			go.AddComponent(type);
+			return go;
+		}
+
+		[Fact]
+		public void SceneHandsOnItsParametersStacksPopupsAndRoutesEscape()
+		{
+			foreach (string name in new[] { "g8A", "g8B", "g8P", "g8Q" })
+				EngineHost.RegisterPrefab(name, () => Build(name, typeof(Probe)));
+			Drain();
+
+			Scene.ChangeTo("g8A");
+			Scene.ChangeTo("g8B", 1);
+			Scene.ChangeTo("g8A", 1, 2);
+			Scene.Back();
+			Scene.Back(new object[] { 3, 4 });
+			Assert.Equal("awake; g8A enter null; g8A leave; awake; g8B enter 1; g8B leave; g8A enter [1,2]; "
+				+ "g8A leave; g8B enter null; g8B leave; g8A enter [3,4]", Drain());
+			Assert.Equal("g8A", Scene.CurrentScene().name);
+
+			// The upper popup's callback closes the one below; each callback gets its own result.
+			Scene.ShowPopup("g8P", "x", r => log.Add("g8P result " + Text(r)));
+			Scene.ShowPopup("g8Q", null, r => { log.Add("g8Q result " + Text(r)); Scene.ClosePopup("g8P", 7); });
+			Assert.Equal(new[] { "g8P", "g8Q" }, Scene.PopupNames);
+			Assert.Equal("g8Q", Scene.CurrentPopup().name);
+			Scene.EnableAndroidEscapeEvent = true;
+			EngineHost.PressKey(KeyCode.Escape);
+			EngineHost.Tick(0.1f);
+			Assert.Equal("awake; g8P open x; awake; g8Q open null; g8Q escape; g8Q close; g8Q result back; g8P close; g8P result 7", Drain());
+			Assert.Null(Scene.CurrentPopup());
+
+			// With no popup the scene hears Escape; nothing while locked.
+			EngineHost.PressKey(KeyCode.Escape);
+			EngineHost.Tick(0.1f);
+			Scene.Lock("Loading...");
+			EngineHost.PressKey(KeyCode.Escape);
+			EngineHost.Tick(0.1f);
+			Scene.Unlock();
+			Scene.ShowPopup("g8P");
+			Assert.Equal("g8A escape; g8P open null", Drain());
+			Scene.ClosePopup("g8P");
+		}
+
+		[Fact]
+		public void PoolHandsOutAnAbandonedItemAgainBeforeMakingOne()
+		{
+			EngineHost.RegisterPrefab("g8Item", () => Build("g8Item", typeof(BMRecycler)));
+			var a = new GameObject("a").transform;
+			var b = new GameObject("b").transform;
+			GameObject first = BMPool.GetItem("g8Item", a);
+			BMPool.Abandon(first);
+			BMPool.Abandon(first);
+			Assert.False(first.activeSelf);
+			Assert.Same(first, BMPool.GetItem("g8Item", b));
+			Assert.True(first.activeInHierarchy);
+			Assert.Same(b, first.transform.parent);
+			GameObject second = BMPool.GetItem("g8Item", b);
+			Assert.NotSame(first, second);
+
+			// One destroyed with its old parent is not handed out.
+			BMPool.Abandon(second);
+			second.transform.SetParent(a, false);
+			UnityEngine.Object.Destroy(a.gameObject);
+			EngineHost.Tick();
+			GameObject third = BMPool.GetItem("g8Item", b);
+			Assert.NotSame(second, third);
+			Assert.True(third != null);
+			UnityEngine.Object.Destroy(b.gameObject);
+		}
+
+		[Fact]
+		public void PagerFillsEachPagesSlotsAndTurnsPages()
+		{
+			EngineHost.RegisterPrefab("g8Slot", () => Build("g8Slot", typeof(BMRecycler)));
+			GameObject screen = Build("screen", typeof(Pages));
+			var go = new GameObject("pager");
+			go.SetActive(false);
+			go.transform.SetParent(screen.transform, false);
+			tk2dUIScrollPage pager = go.AddComponent<tk2dUIScrollPage>();
+			pager.packageWidth = 2;
+			pager.packageHeight = 2;
+			typeof(tk2dUIScrollPage).GetField("levelPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pager, "g8Slot");
+			go.SetActive(true);
+			pager.PageCount = 3;
+			Drain();
+
+			pager.ChangePage(0, false);
+			Assert.Equal("page 0; level 0; level 1; level 2; level 3", Drain());
+			pager.GoToNextPage();
+			EngineHost.Tick(0.5f);
+			Assert.Equal("page 1; level 4; level 5; level 6; level 7; changed 1; swiped", Drain());
+			pager.ChangePage(2, false);
+			Assert.Equal("page 2; level 8; level 9; level 10; level 11; changed 2", Drain());
+			Func<int, string> shown = page => string.Join(",", go.GetComponentsInChildren<BMRecycler>().Select(s => s.transform.parent.name));
+			Assert.Equal("page2,page2", shown(2));
+			Assert.Equal(-20f, go.transform.Find("pageRoot").localPosition.x);
+
+			// Past the last page it stays, and still reports the swipe's end.
+			pager.GoToNextPage();
+			EngineHost.Tick(0.5f);
+			Assert.Equal("page 2; level 8; level 9; level 10; level 11; swiped", Drain());
+			pager.PageCount = 2;
+			Assert.Equal(1, pager.PageIndex);
+			UnityEngine.Object.Destroy(screen);
+		}
+
+		static string Repo([CallerFilePath] string path = "")
+		{
+			return Path.GetDirectoryName(Path.GetDirectoryName(path));
+		}
+
+		[Fact]
+		public void EveryShopIdTheCodeAsksForIsInTheCatalog()
+		{
+			string src = Path.Combine(Repo(), "src");
+			string code = string.Concat(Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
+			var ids = Regex.Matches(code, "\"([a-z0-9_]+(?:coins|bundle\\d?)|adfree)\"").Select(m => m.Groups[1].Value).ToList();
+			// Every pack a player can buy: display name in lower case + "_package".
+			string packs = File.ReadAllText(Path.Combine(src, "Resources", "Data", "Root.json"));
+			ids.AddRange(Regex.Matches(packs, "\"display\"\\s*:\\s*\"(\\w+)\"\\s*,\\s*\"needStarCount\"\\s*:\\s*[1-9]")
+				.Select(m => m.Groups[1].Value.ToLower() + "_package"));
+			Assert.True(ids.Distinct().Count() >= 22, string.Join(",", ids));
+			Assert.Empty(ids.Distinct().Where(id => PriveLio.Context.UncleBill.GetShopItemByID(id) == null));
+			Assert.Equal("coin 200", string.Join(",", PriveLio.Context.UncleBill.GetShopItemByID("200coins").rewards.Select(r => r.itemId + " " + r.count)));
+		}
+
+		[Fact]
+		public void StarAndClearTotalsCountEveryPack()
+		{
+			using (var game = new Game())
+			{
+				Directory.CreateDirectory(game.DataPath);
+				string record = "s\tlevel_{0}_0\t{{\"isOpened\":true,\"earnedStar\":{1},\"clearCount\":1,\"bestTime\":20,\"key\":\"level_{0}_0\"}}\n";
+				File.WriteAllText(Path.Combine(game.DataPath, "PlayerPrefs.txt"), "s\tgame\t{\"isTutorialClear\":true,\"lastUpdateVersion\":\"1.0\",\"key\":\"game\"}\n"
+					+ string.Format(record, 0, 3) + string.Format(record, 1, 2) + string.Format(record, 2, 1));
+				string screen = game.Run("tap OnClickStart", "show");
+				Assert.Contains("PackageScene/totalStarCount: 6\n", screen);
+				Assert.Matches("CLASSIC(.*\n)*.*starCount: 3/39\n(.*\n)*.*completeStateText: 8% completed\n(.*\n)*.*LAKE", screen);
+				Assert.Matches("LAKE(.*\n)*.*completeStateText: 25% completed\n(.*\n)*.*starCount: 2/12\n(.*\n)*.*MOUNTAIN", screen);
+				Assert.Matches("MOUNTAIN(.*\n)*.*unlockConditionText: 20 to unlock\n(.*\n)*.*starCount: 1/12\n", screen);
+			}
+		}
+	}
+}
