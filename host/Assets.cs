@@ -180,6 +180,10 @@ public static class Assets
 		case "CoinGetAnim":
 			go.AddComponent<tk2dSprite>().SetSprite("coin_get");
 			break;
+		case "TipPopup":
+			Child(go, "beforeBuying").AddComponent<tk2dSprite>().SetSprite("tip_before_buying");
+			Child(go, "afterBuying").AddComponent<tk2dSprite>().SetSprite("tip_after_buying");
+			break;
 		case "LevelScene":
 			tk2dUIScrollPage pager = Child(go, "pager").GetComponent<tk2dUIScrollPage>();
 			pager.packageWidth = 3;

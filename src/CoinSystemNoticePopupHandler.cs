@@ -23,6 +23,7 @@ public class CoinSystemNoticePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBa
 	{
 		BMSoundHelper.Play("popup_out");
 		Wallet.Gain("coin", reward);
+		Wallet.Save();
 		// The main scene counter is refreshed only when the current scene is the main scene.
 		MainSceneHandler sceneHandler = Scene.CurrentScene().GetComponent<MainSceneHandler>();
 		if (sceneHandler != null) {

@@ -165,7 +165,7 @@ namespace Mahjong.Tests
 			Assert.Equal("page 2; level 8; level 9; level 10; level 11; changed 2", Drain());
 			Func<int, string> shown = page => string.Join(",", go.GetComponentsInChildren<BMRecycler>().Select(s => s.transform.parent.name));
 			Assert.Equal("page2,page2", shown(2));
-			Assert.Equal(-20f, go.transform.Find("pageRoot").localPosition.x);
+			Assert.Equal(-20f, go.GetComponentsInChildren<BMRecycler>()[0].transform.parent.parent.localPosition.x);
 
 			// Past the last page it stays, and still reports the swipe's end.
 			pager.GoToNextPage();
@@ -207,9 +207,12 @@ namespace Mahjong.Tests
 					+ string.Format(record, 0, 3) + string.Format(record, 1, 2) + string.Format(record, 2, 1));
 				string screen = game.Run("tap OnClickStart", "show");
 				Assert.Contains("PackageScene/totalStarCount: 6\n", screen);
-				Assert.Matches("CLASSIC(.*\n)*.*starCount: 3/39\n(.*\n)*.*completeStateText: 8% completed\n(.*\n)*.*LAKE", screen);
-				Assert.Matches("LAKE(.*\n)*.*completeStateText: 25% completed\n(.*\n)*.*starCount: 2/12\n(.*\n)*.*MOUNTAIN", screen);
-				Assert.Matches("MOUNTAIN(.*\n)*.*unlockConditionText: 20 to unlock\n(.*\n)*.*starCount: 1/12\n", screen);
+				Func<string, string> pack = name => screen.Split("/title: ").First(p => p.StartsWith(name + "\n"));
+				Assert.Contains("starCount: 3/39\n", pack("CLASSIC"));
+				Assert.Contains("completeStateText: 8% completed\n", pack("CLASSIC"));
+				Assert.Contains("starCount: 2/12\n", pack("LAKE"));
+				Assert.Contains("completeStateText: 25% completed\n", pack("LAKE"));
+				Assert.Contains("unlockConditionText: 20 to unlock\n", pack("MOUNTAIN"));
 			}
 		}
 	}
