@@ -1,9 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Xunit;
 
 namespace Mahjong.Tests
@@ -29,79 +27,11 @@ namespace Mahjong.Tests
 			return CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(month);
 		}
 
-		/// <summary>
-		/// The host driven one command at a time: each command's printout runs up to the answer to
-		/// an unknown command sent after it.
-		/// </summary>
-		sealed class Player : IDisposable
-		{
-			readonly Process process;
-
-			public Player(Game game)
-			{
-				process = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --data \"" + game.DataPath + "\"")
-				{
-					RedirectStandardInput = true,
-					RedirectStandardOutput = true,
-					UseShellExecute = false,
-				});
-			}
-
-			public string Do(params string[] commands)
-			{
-				var output = new StringBuilder();
-				foreach (string command in commands)
-				{
-					process.StandardInput.Write(command + "\nmark\n");
-					process.StandardInput.Flush();
-					string line;
-					while ((line = process.StandardOutput.ReadLine()) != null && line != "[host] unknown command mark")
-						output.AppendLine(line);
-				}
-				return output.ToString();
-			}
-
-			static int Group(string face)
-			{
-				int f = int.Parse(face);
-				return f >= 35 && f <= 38 ? 35 : f >= 39 && f <= 42 ? 39 : f;
-			}
-
-			/// <summary>
-			/// Taps free pairs of one face (any season with any season, any flower with any flower)
-			/// until the board is empty and the end shows; a board left with no free pair is replayed.
-			/// </summary>
-			public void Win()
-			{
-				while (true)
-				{
-					string[][] tiles = Do("board").Split('\n').Where(l => l.StartsWith("tile ")).Select(l => l.Split(' ')).ToArray();
-					if (tiles.All(t => t[6] == "MATCHING" || t[6] == "MATCHED"))
-						break;
-					string[][] free = tiles.Where(t => t[6] == "MATCHABLE").ToArray();
-					string[][] pair = free.SelectMany(a => free.Where(b => b != a && Group(b[5]) == Group(a[5])).Select(b => new[] { a, b })).FirstOrDefault();
-					if (pair == null)
-						Do("wait 2", "tap OnClickReplay");
-					else
-						Do("tile " + string.Join(" ", pair[0].Skip(1).Take(3)), "tile " + string.Join(" ", pair[1].Skip(1).Take(3)));
-				}
-				Do("wait 2");
-			}
-
-			public void Dispose()
-			{
-				process.StandardInput.Close();
-				process.StandardOutput.ReadToEnd();
-				process.WaitForExit();
-				process.Dispose();
-			}
-		}
-
 		[Fact]
 		public void PlayTodayWinShowsDailyClearPopupAndCloseReturnsWithTheDayCleared()
 		{
 			using (var game = new Game())
-			using (var player = new Player(game))
+			using (var player = game.Start())
 			{
 				string month = MonthName(Today.Month);
 				string entered = player.Do("scene DailyScene", Day == Today.Day ? "show" : "item DayItem 29", "show");
@@ -131,7 +61,7 @@ namespace Mahjong.Tests
 		public void PagesAreThisYearsMonthsWithTheirDaysAndPiecesPastTheMonthShown()
 		{
 			using (var game = new Game())
-			using (var player = new Player(game))
+			using (var player = game.Start())
 			{
 				player.Do("scene DailyScene");
 				player.Do(Enumerable.Repeat("tap OnClickLeft", Today.Month - 1).ToArray());
@@ -158,7 +88,7 @@ namespace Mahjong.Tests
 		public void TodayIsPickedOnEntryPastDaysPlayAfterAVideoLaterDaysTakeNoTouch()
 		{
 			using (var game = new Game())
-			using (var player = new Player(game))
+			using (var player = game.Start())
 			{
 				string entered = player.Do("scene DailyScene", "show");
 				if (Today.Day <= 30)
@@ -200,7 +130,7 @@ namespace Mahjong.Tests
 				Directory.CreateDirectory(game.DataPath);
 				File.WriteAllText(Path.Combine(game.DataPath, "PlayerPrefs.txt"), string.Concat(Enumerable.Range(0, 30).Where(d => d != Day - 1)
 					.Select(d => string.Format("s\tdaily_{0}_{1}\t{{\"clearCount\":1,\"key\":\"daily_{0}_{1}\"}}\n", Today.Month - 1, d))));
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					player.Do("scene DailyScene", Day == Today.Day ? "show" : "item DayItem 29", "tap OnClickPlay");
 					player.Win();
@@ -218,7 +148,7 @@ namespace Mahjong.Tests
 					Assert.Contains("popups: DailyClearPopup", again);
 					Assert.DoesNotContain("DailyPackageClearPopup", again);
 				}
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					string later = player.Do("scene DailyScene", "show");
 					Assert.Contains("DayItem/clearMark: " + TodayBadge, later);

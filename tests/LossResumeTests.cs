@@ -9,31 +9,12 @@ namespace Mahjong.Tests
 	/// </summary>
 	public class LossResumeTests
 	{
-		static readonly string[] WinTutorial =
-		{
-			"tile 1 0 1", "tile 11 0 1", "tile 3 0 1", "tile 9 0 1", "tile 5 0 1", "tile 7 0 1",
-			"tile 2 0 0", "tile 8 0 0", "tile 4 0 0", "tile 6 0 0", "wait 2",
-		};
-
 		static readonly string[] NextLevel = { "tap OnClickNext", "wait 3" };
 
 		static readonly string[] Lose = { "tile 0 2 0", "tile 6 2 0", "tile 2 2 0", "tile 4 2 0", "wait 2" };
 
 		// After a continue the upper row is shuffled so that its ends pair, then its middle.
 		static readonly string[] ClearUpperRow = { "tile 0 0 0", "tile 6 0 0", "tile 2 0 0", "tile 4 0 0", "wait 2" };
-
-		static string[] Join(params object[] parts)
-		{
-			return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-		}
-
-		/// <summary>
-		/// The screens printed by each `show`, in order.
-		/// </summary>
-		static string[] Screens(string output)
-		{
-			return ("\n" + output).Split("\nscene: ").Skip(1).ToArray();
-		}
 
 		static string[] Faces(string output)
 		{
@@ -45,7 +26,7 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] s = Screens(game.Run(Join(WinTutorial, NextLevel, Lose, "show", "tap OnClickGiveUp", "show", "tap OnClickClose", "wait 1", "show")));
+				string[] s = Game.Screens(game.Run(Game.Join(Game.WinTutorial, NextLevel, Lose, "show", "tap OnClickGiveUp", "show", "tap OnClickClose", "wait 1", "show")));
 
 				Assert.Contains("popups: ContinuePopup", s[0]);
 				Assert.Contains("ContinuePopup/buttonsWithAd: continue_btn_ad", s[0]);
@@ -66,10 +47,10 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string output = game.Run(Join(WinTutorial, NextLevel, Lose, "tap OnClickShowAd", "wait 3", "show", ClearUpperRow, "show",
+				string output = game.Run(Game.Join(Game.WinTutorial, NextLevel, Lose, "tap OnClickShowAd", "wait 3", "show", ClearUpperRow, "show",
 					"tap OnClickReplay", "wait 3", Lose, "tap OnClickFree", "wait 3", "show", ClearUpperRow, "show",
 					"tap OnClickReplay", "wait 3", Lose, "tap OnClickGiveUp", "show", "tap OnClickReplay", "wait 3", "show", "board"));
-				string[] s = Screens(output);
+				string[] s = Game.Screens(output);
 
 				Assert.Contains("[ads] rewarded video 'videoReward' watched to the end", output);
 				foreach (int i in new[] { 0, 2 })
@@ -94,10 +75,10 @@ namespace Mahjong.Tests
 			using (var game = new Game())
 			{
 				// Left at the goal's very second, the star the goal took is not taken again.
-				string left = game.Run(Join(WinTutorial, NextLevel, "tile 0 2 0", "tile 6 2 0", "wait 27", "show", "pause"));
+				string left = game.Run(Game.Join(Game.WinTutorial, NextLevel, "tile 0 2 0", "tile 6 2 0", "wait 27", "show", "pause"));
 				Assert.Contains("playTime: 00:30", left);
 				Assert.Contains("star3: top_star_d", left);
-				string[] s = Screens(game.Run("tap OnClickStart", "show", "tap OnClickYes", "wait 3", "show", "board"));
+				string[] s = Game.Screens(game.Run("tap OnClickStart", "show", "tap OnClickYes", "wait 3", "show", "board"));
 
 				Assert.Contains("popups: BoardContinuePopup", s[0]);
 				Assert.StartsWith("PlayScene", s[1]);
@@ -115,9 +96,9 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string saved = game.Run(Join(WinTutorial, "scene PlayScene 1 2", "wait 3", "board", "pause"));
+				string saved = game.Run(Game.Join(Game.WinTutorial, "scene PlayScene 1 2", "wait 3", "board", "pause"));
 				string resumed = game.Run("tap OnClickStart", "tap OnClickClose", "show", "tap OnClickStart", "tap OnClickYes", "wait 1", "show", "board", "pause");
-				string[] s = Screens(resumed);
+				string[] s = Game.Screens(resumed);
 
 				Assert.Contains("popups: \n", s[0]);
 				Assert.StartsWith("MainScene", s[0]);
@@ -125,13 +106,13 @@ namespace Mahjong.Tests
 				Assert.Equal(12, Faces(saved).Length);
 				Assert.Equal(Faces(saved), Faces(s[1]));
 
-				s = Screens(game.Run("tap OnClickStart", "show", "tap OnClickNo", "show", "key escape", "tap OnClickStart", "show"));
+				s = Game.Screens(game.Run("tap OnClickStart", "show", "tap OnClickNo", "show", "key escape", "tap OnClickStart", "show"));
 				Assert.Contains("popups: BoardContinuePopup", s[0]);
 				Assert.StartsWith("PackageScene", s[1]);
 				Assert.StartsWith("PackageScene", s[2]);
 				Assert.Contains("popups: \n", s[2]);
 
-				Assert.StartsWith("PackageScene", Screens(game.Run("tap OnClickStart", "show"))[0]);
+				Assert.StartsWith("PackageScene", Game.Screens(game.Run("tap OnClickStart", "show"))[0]);
 			}
 		}
 
@@ -140,11 +121,11 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string output = game.Run(Join("pause", "resume", WinTutorial, NextLevel, Lose, "show", "pause"));
+				string output = game.Run(Game.Join("pause", "resume", Game.WinTutorial, NextLevel, Lose, "show", "pause"));
 				Assert.Contains("popups: ContinuePopup", output);
 				Assert.DoesNotContain("Game Saved", output);
 
-				string[] s = Screens(game.Run("tap OnClickStart", "show"));
+				string[] s = Game.Screens(game.Run("tap OnClickStart", "show"));
 				Assert.StartsWith("PackageScene", s[0]);
 				Assert.Contains("popups: \n", s[0]);
 			}

@@ -12,15 +12,6 @@ namespace Mahjong.Tests
 	public class MenuTests
 	{
 		/// <summary>
-		/// Wins the first run's tutorial board (pack 0, level 0), so later starts open MainScene.
-		/// </summary>
-		static readonly string[] Tutorial =
-		{
-			"tile 1 0 1", "tile 11 0 1", "tile 3 0 1", "tile 9 0 1", "tile 5 0 1", "tile 7 0 1",
-			"tile 2 0 0", "tile 8 0 0", "tile 4 0 0", "tile 6 0 0", "wait 3",
-		};
-
-		/// <summary>
 		/// Plays pack 0, level 1 from LevelScene and wins it with three stars.
 		/// </summary>
 		static readonly string[] SecondLevel =
@@ -28,14 +19,6 @@ namespace Mahjong.Tests
 			"item LevelItem 1", "wait 2", "tile 0 2 0", "tile 6 2 0", "tile 0 0 0", "tile 2 2 0",
 			"tile 2 0 0", "tile 4 2 0", "tile 4 0 0", "tile 6 0 0", "wait 3",
 		};
-
-		/// <summary>
-		/// The screens the output shows, one for each show command.
-		/// </summary>
-		static string[] Screens(string output)
-		{
-			return output.Split("scene: ").Skip(1).Select(s => "scene: " + s).ToArray();
-		}
 
 		/// <summary>
 		/// Stores records as if an earlier run had saved them.
@@ -66,10 +49,10 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Tutorial);
+				game.Run(Game.WinTutorial);
 				string output = game.Run("show", "tap OnClickContact", "tap OnClickRemoveAd", "show", "tap OnClickRestore", "tap OnClickRate",
 					"key escape", "show", "tap OnClickPlayOn", "show", "key escape", "tap OnClickClose", "key escape", "tap OnClickQuit", "show");
-				string[] screens = Screens(output);
+				string[] screens = Game.Scenes(output);
 
 				Assert.Equal(4, screens.Length);
 				Assert.StartsWith("scene: MainScene\npopups: \n", screens[0]);
@@ -91,8 +74,8 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Tutorial);
-				string[] screens = Screens(game.Run("tap OnClickStart", "show", "item PackageItem 1", "show", "tap OnClickOK", "show",
+				game.Run(Game.WinTutorial);
+				string[] screens = Game.Scenes(game.Run("tap OnClickStart", "show", "item PackageItem 1", "show", "tap OnClickOK", "show",
 					"item PackageItem 0", "show", "key escape", "tap OnClickBack", "show"));
 
 				Assert.Contains("starCount: 3/39\n", Pack(screens[0], "CLASSIC"));
@@ -115,8 +98,8 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Tutorial);
-				string[] screens = Screens(game.Run("tap OnClickStart", "item PackageItem 0", "show", "tap OnClickRight", "show",
+				game.Run(Game.WinTutorial);
+				string[] screens = Game.Scenes(game.Run("tap OnClickStart", "item PackageItem 0", "show", "tap OnClickRight", "show",
 					"tap OnClickLeft", "item LevelItem 2", "show", "tap OnClickBack", "show", "item PackageItem 0", "item LevelItem 1", "show"));
 
 				Assert.Contains("pageCountText: 1/2", screens[0]);
@@ -143,14 +126,14 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Tutorial);
+				game.Run(Game.WinTutorial);
 				string first = game.Run("tap OnClickSetting", "tap OnClickMusicToggle musicToggle", "tap OnClickSoundToggle soundToggle",
 					"tap OnClickNotificationToggle notiToggle", "tap OnClickFreeTileToggle freeTileToggle", "tap OnClickShowTimeToggle showTimeToggle",
 					"tap OnClickShowGoalToggle showGoalToggle", "tap OnClickShowLeftMatchToggle showLeftMatchToggle", "tap OnClickRestore");
 				string output = game.Run("tap OnClickSetting", "show", "tap OnClickClose", "tap OnClickStart", "item PackageItem 0",
 					"item LevelItem 0", "wait 2", "show", "board", "tap OnClickPause", "tap OnClickSetting", "tap OnClickMusicToggle musicToggle",
 					"tap OnClickFreeTileToggle freeTileToggle", "tap OnClickShowTimeToggle showTimeToggle", "show", "board");
-				string[] screens = Screens(output);
+				string[] screens = Game.Scenes(output);
 				string[] boards = output.Split("camera zoom").Skip(1).ToArray();
 
 				Assert.Contains("[billing] restore purchases: nothing to restore", first);
@@ -172,8 +155,8 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Tutorial);
-				string[] screens = Screens(game.Run(new[] { "tap OnClickStart", "item PackageItem 0" }.Concat(SecondLevel)
+				game.Run(Game.WinTutorial);
+				string[] screens = Game.Scenes(game.Run(new[] { "tap OnClickStart", "item PackageItem 0" }.Concat(SecondLevel)
 					.Concat(new[] { "key escape", "key escape", "show", "item PackageItem 1", "show", "key escape", "show" }).ToArray()));
 
 				// Six stars open LAKE, marked new until it is entered; two of 13 levels read 15%.
@@ -189,7 +172,7 @@ namespace Mahjong.Tests
 
 				// A purchase record opens MOUNTAIN without its 20 stars; FIRE stays locked.
 				Seed(game, "wallet", "{\"mountain_package\":1}");
-				string list = Screens(game.Run("tap OnClickStart", "show"))[0];
+				string list = Game.Scenes(game.Run("tap OnClickStart", "show"))[0];
 				Assert.Contains("completeStateText: 0% completed\n", Pack(list, "MOUNTAIN"));
 				Assert.DoesNotContain("unlock", Pack(list, "MOUNTAIN"));
 				Assert.Contains("unlockConditionText: 30 to unlock", Pack(list, "FIRE"));
@@ -201,12 +184,12 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Tutorial);
+				game.Run(Game.WinTutorial);
 
 				// The last played level 13 is on the second page, with its best time and two stars.
 				Seed(game, "pack_0", "{\"isLocked\":false,\"lastLevelIndex\":12}",
 					"level_0_12", "{\"isOpened\":true,\"earnedStar\":2,\"clearCount\":1,\"bestTime\":75}");
-				string[] screens = Screens(game.Run("tap OnClickStart", "item PackageItem 0", "show"));
+				string[] screens = Game.Scenes(game.Run("tap OnClickStart", "item PackageItem 0", "show"));
 				Assert.Contains("pageCountText: 2/2", screens[0]);
 				Assert.Contains("page1/LevelItem/bestTime: Best 01:15", screens[0]);
 				Assert.Contains("star2: top_star_n\n  sprite _SceneRoot/LevelScene/pager/pageRoot/page1/LevelItem/star3: top_star_d", screens[0]);
@@ -215,7 +198,7 @@ namespace Mahjong.Tests
 				Seed(game, "pack_0", "{\"isLocked\":false,\"lastLevelIndex\":4}",
 					"level_0_4", "{\"isOpened\":true,\"earnedStar\":1,\"clearCount\":1,\"bestTime\":40}",
 					"level_0_5", "{\"isOpened\":false}");
-				screens = Screens(game.Run("tap OnClickStart", "item PackageItem 0", "show", "item LevelItem 5", "show"));
+				screens = Game.Scenes(game.Run("tap OnClickStart", "item PackageItem 0", "show", "item LevelItem 5", "show"));
 				Assert.Contains("pageCountText: 1/2", screens[0]);
 				Assert.Contains("matchablePair: CLASSIC-6", screens[1]);
 			}
@@ -230,9 +213,9 @@ namespace Mahjong.Tests
 				game.RunWith("1.0", "show");
 				Assert.Contains("popups: \n", game.RunWith("1.1", "scene MainScene", "show"));
 
-				game.RunWith("1.1", Tutorial);
+				game.RunWith("1.1", Game.WinTutorial);
 				Assert.Contains("scene: MainScene\npopups: \n", game.RunWith("1.1", "show"));
-				string[] screens = Screens(game.RunWith("1.2", "show", "tap OnClickOK", "show"));
+				string[] screens = Game.Scenes(game.RunWith("1.2", "show", "tap OnClickOK", "show"));
 				Assert.StartsWith("scene: MainScene\npopups: UpdatePopup\n", screens[0]);
 				Assert.StartsWith("scene: MainScene\npopups: \n", screens[1]);
 				Assert.Contains("scene: MainScene\npopups: \n", game.RunWith("1.2", "show"));

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Xunit;
 
 namespace Mahjong.Tests
@@ -14,79 +12,6 @@ namespace Mahjong.Tests
 	/// </summary>
 	public class PauseClearTests
 	{
-		/// <summary>
-		/// The host kept running and answering one command at a time, so a player can read the board
-		/// before tapping it.
-		/// </summary>
-		sealed class Player : IDisposable
-		{
-			readonly Process process;
-
-			public Player(Game game)
-			{
-				string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");
-				process = Process.Start(new ProcessStartInfo("dotnet", "\"" + host + "\" --data \"" + game.DataPath + "\"")
-				{
-					RedirectStandardInput = true,
-					RedirectStandardOutput = true,
-					UseShellExecute = false,
-				});
-			}
-
-			public string Do(params string[] commands)
-			{
-				var output = new StringBuilder();
-				foreach (string command in commands)
-				{
-					// An unknown command answers at once: the end of this command's output.
-					process.StandardInput.WriteLine(command + "\nsync");
-					string line;
-					while ((line = process.StandardOutput.ReadLine()) != null && line != "[host] unknown command sync")
-						output.AppendLine(line);
-				}
-				return output.ToString();
-			}
-
-			/// <summary>
-			/// The tiles not yet matched: x, y, layer, face, free.
-			/// </summary>
-			public List<string[]> Tiles()
-			{
-				return Do("board").Split('\n').Where(l => l.StartsWith("tile ")).Select(l => l.Trim().Split(' '))
-					.Where(t => t[6] != "MATCHED").ToList();
-			}
-
-			/// <summary>
-			/// Matches free pairs until that many tiles are left, running the given command after each,
-			/// then lets the last match end (a won board shows its popup a second later).
-			/// </summary>
-			public string Clear(int left = 0, string after = "wait 0")
-			{
-				var output = new StringBuilder();
-				List<string[]> tiles;
-				while ((tiles = Tiles()).Count > left)
-				{
-					var free = tiles.Where(t => t[6] == "MATCHABLE").ToList();
-					var pair = free.SelectMany(a => free.Where(b => b != a && Group(a) == Group(b)).Select(b => new[] { a, b })).First();
-					output.Append(Do("tile " + string.Join(" ", pair[0], 1, 3), "tile " + string.Join(" ", pair[1], 1, 3), after));
-				}
-				return output.Append(Do("wait 2")).ToString();
-			}
-
-			static int Group(string[] tile)
-			{
-				int face = int.Parse(tile[5]);
-				return face >= 35 && face <= 38 ? 35 : face >= 39 && face <= 42 ? 39 : face;
-			}
-
-			public void Dispose()
-			{
-				process.StandardInput.Close();
-				process.StandardOutput.ReadToEnd();
-				process.WaitForExit();
-			}
-		}
-
 		/// <summary>
 		/// Adds saved records before a start (a later line of a key wins), or edits the saved ones.
 		/// </summary>
@@ -138,9 +63,9 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				using (var player = new Player(game))
+				using (var player = game.Start())
 					player.Clear();
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					player.Do("scene PlayScene 0 5", "wait 3");
 					List<string[]> all = player.Tiles();
@@ -218,7 +143,7 @@ namespace Mahjong.Tests
 		public void ClearedLevelShowsItsTimesAndGoesOn()
 		{
 			using (var game = new Game())
-			using (var player = new Player(game))
+			using (var player = game.Start())
 			{
 				player.Clear();
 				string clear = player.Do("wait 2", "show");
@@ -241,7 +166,7 @@ namespace Mahjong.Tests
 		public void BestTimeAndStarsKeepTheBestAndReplayPlaysAgain()
 		{
 			using (var game = new Game())
-			using (var player = new Player(game))
+			using (var player = game.Start())
 			{
 				player.Clear();
 				player.Do("wait 2", "tap OnClickNext", "wait 6");
@@ -274,7 +199,7 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				using (var player = new Player(game))
+				using (var player = game.Start())
 					player.Clear();
 				string levels = game.Run("scene PlayScene 0 5", "wait 2", "tap OnClickPause", "tap OnClickExit", "item LevelItem 2", "item LevelItem 1");
 				Assert.DoesNotContain("stage start CLASSIC_2", levels);
@@ -289,13 +214,13 @@ namespace Mahjong.Tests
 			{
 				// The tenth clear on the first run: no prompt.
 				Prefs(game, text => text + Cleared(0, 1, 2, 3, 4, 5, 6, 7, 8, 9));
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					player.Clear();
 					Assert.Equal("ClearPopup", Popups(player.Do("wait 2", "show")));
 				}
 				// A later run at ten: HavingFun, No, then feedback by mail.
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					player.Do("scene PlayScene 0 0", "wait 3");
 					player.Clear();
@@ -304,7 +229,7 @@ namespace Mahjong.Tests
 					Assert.Contains("[mail]", player.Do("tap OnClickPositive"));
 				}
 				// Asked less than a day ago: no prompt.
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					player.Do("scene PlayScene 0 0", "wait 3");
 					player.Clear();
@@ -312,14 +237,14 @@ namespace Mahjong.Tests
 				}
 				// A day later at eleven: no prompt; at thirty: HavingFun, Yes, rated in the store.
 				Prefs(game, text => text.Replace("\"rateDate\":\"" + DateTime.Now.ToString("yyyy/MM/dd"), "\"rateDate\":\"2000/01/01") + Cleared(1, 0));
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					player.Do("scene PlayScene 0 0", "wait 3");
 					player.Clear();
 					Assert.Equal("ClearPopup", Popups(player.Do("wait 2", "show")));
 				}
 				Prefs(game, text => text + Cleared(1, 1, 2, 3) + Cleared(2, 0, 1, 2, 3) + Cleared(3, 0, 1, 2, 3) + Cleared(4, 0, 1, 2, 3) + Cleared(5, 0, 1) + Cleared(6, 0));
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					player.Do("scene PlayScene 5 2", "wait 3");
 					player.Clear();
@@ -329,7 +254,7 @@ namespace Mahjong.Tests
 				}
 				// Rated: not again.
 				Prefs(game, text => text.Replace("\"rateDate\":\"" + DateTime.Now.ToString("yyyy/MM/dd"), "\"rateDate\":\"2000/01/01"));
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					player.Do("scene PlayScene 5 2", "wait 3");
 					player.Clear();
@@ -343,10 +268,10 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				using (var player = new Player(game))
+				using (var player = game.Start())
 					player.Clear();
 				Prefs(game, text => text + Cleared(0, 1, 2, 3, 4, 5) + Cleared(1, 0, 1, 2));
-				using (var player = new Player(game))
+				using (var player = game.Start())
 				{
 					// The last of LAKE is the tenth clear: the pack's popup wins.
 					player.Do("scene PlayScene 1 3", "wait 3");

@@ -14,27 +14,8 @@ namespace Mahjong.Tests
 	/// </summary>
 	public class PlayTests
 	{
-		static readonly string[] WinTutorial =
-		{
-			"tile 1 0 1", "tile 11 0 1", "wait 1.5", "tile 3 0 1", "tile 9 0 1", "wait 1.5", "tile 5 0 1", "tile 7 0 1", "wait 1.5",
-			"tile 2 0 0", "tile 8 0 0", "tile 4 0 0", "tile 6 0 0", "wait 2",
-		};
-
 		// The clear popup's Close opens the pack; its first level replays the tutorial's board as a plain level.
 		static readonly string[] ReplayFirstLevel = { "tap OnClickClose", "item LevelItem 0", "wait 2" };
-
-		static string[] Join(params object[] parts)
-		{
-			return parts.SelectMany(p => p as IEnumerable<string> ?? new[] { (string)p }).ToArray();
-		}
-
-		/// <summary>
-		/// The output cut at each `show`, each part with the board and logs printed after it.
-		/// </summary>
-		static string[] Screens(string output)
-		{
-			return ("\n" + output).Split("\nscene: ").Skip(1).ToArray();
-		}
 
 		/// <summary>
 		/// The board printed in a part of the output: "x y z" to its face and state words.
@@ -132,8 +113,8 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] s = Screens(game.Run(Join("show", "board", WinTutorial.Take(3), "show", "board", WinTutorial.Skip(3).Take(3),
-					"show", "board", WinTutorial.Skip(6).Take(3), "show", "board", WinTutorial.Skip(9), "show")));
+				string[] s = Game.Screens(game.Run(Game.Join("show", "board", Game.WinTutorial.Take(2), "wait 1.5", "show", "board", Game.WinTutorial.Skip(2).Take(2),
+					"wait 1.5", "show", "board", Game.WinTutorial.Skip(4).Take(2), "wait 1.5", "show", "board", Game.WinTutorial.Skip(6), "show")));
 
 				Assert.Contains("Tap the two same tiles", s[0]);
 				Assert.Contains("You can match 'Flower' tiles\\nalthough they look different.", s[1]);
@@ -154,10 +135,10 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string output = game.Run(Join(WinTutorial, ReplayFirstLevel, "show", "board", "tile 1 0 1", "board", "tile 3 0 1", "board",
+				string output = game.Run(Game.Join(Game.WinTutorial, ReplayFirstLevel, "show", "board", "tile 1 0 1", "board", "tile 3 0 1", "board",
 					"tile 11 0 1", "wait 1.5", "show", "board", "tile 3 0 1", "tile 9 0 1", "tile 5 0 1", "tile 7 0 1", "wait 30", "show", "board",
 					"tile 2 0 0", "tile 8 0 0", "tile 4 0 0", "tile 6 0 0", "wait 2", "show"));
-				string[] s = Screens(output);
+				string[] s = Game.Screens(output);
 				string[] boards = s[0].Split("camera zoom").Skip(1).ToArray();
 
 				Assert.Contains("matchablePair: CLASSIC-1", s[0]);
@@ -196,7 +177,7 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] s = Screens(game.Run(Join(WinTutorial, ReplayFirstLevel, "tap OnClickHint", "wait 1", "show", "board", "wait 31", "show")));
+				string[] s = Game.Screens(game.Run(Game.Join(Game.WinTutorial, ReplayFirstLevel, "tap OnClickHint", "wait 1", "show", "board", "wait 31", "show")));
 
 				Assert.Equal(new[] { "1 0 1", "11 0 1" }, Hinted(s[0]));
 				Assert.Contains("star1: top_star_n", s[0]);
@@ -213,7 +194,7 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] s = Screens(game.Run(Join(WinTutorial, ReplayFirstLevel, "tile 1 0 1", "tile 11 0 1", "wait 1.5",
+				string[] s = Game.Screens(game.Run(Game.Join(Game.WinTutorial, ReplayFirstLevel, "tile 1 0 1", "tile 11 0 1", "wait 1.5",
 					"tap OnClickShuffle", "wait 3", "show", "board")));
 				Dictionary<string, string> board = Board(s[0]);
 
@@ -235,7 +216,7 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] s = Screens(game.Run("scene PlayScene 0 9", "wait 2", "show", "board", "tap OnClickShuffle", "wait 3", "show", "board",
+				string[] s = Game.Screens(game.Run("scene PlayScene 0 9", "wait 2", "show", "board", "tap OnClickShuffle", "wait 3", "show", "board",
 					"tap OnClickShuffle", "wait 3", "show", "board", "tap OnClickShuffle", "wait 3", "show", "board"));
 				int[] faces = Faces(Board(s[0]), false);
 
@@ -261,7 +242,7 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] s = Screens(game.Run("scene PlayScene 0 5", "wait 2", "show", "wait 30", "show", "wait 40", "show"));
+				string[] s = Game.Screens(game.Run("scene PlayScene 0 5", "wait 2", "show", "wait 30", "show", "wait 40", "show"));
 
 				Assert.Contains("missionText: No Items\\n& In 00:36", s[0]);
 				Assert.Contains("missionText: No Items\\n& In 00:36", s[1]);

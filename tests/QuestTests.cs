@@ -22,19 +22,10 @@ namespace Mahjong.Tests
 		/// <summary>
 		/// Wins the fixed first board (the tutorial) and goes on to the next level.
 		/// </summary>
-		static readonly string[] PastTutorial =
-		{
-			"tile 1 0 1", "tile 11 0 1", "tile 3 0 1", "tile 9 0 1", "tile 5 0 1", "tile 7 0 1",
-			"tile 2 0 0", "tile 8 0 0", "tile 4 0 0", "tile 6 0 0", "wait 3", "tap OnClickNext", "wait 3",
-		};
+		static readonly string[] PastTutorial = Game.Join(Game.WinTutorial, "tap OnClickNext", "wait 3");
 
 		static readonly string[] InProgressTab = { "scene QuestScene", "show" };
 		static readonly string[] CompletedTab = { "scene QuestScene", "tap OnToggleTap completeTap", "show" };
-
-		static string[] Commands(params object[] parts)
-		{
-			return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray();
-		}
 
 		static string[] Repeat(int times, params string[] commands)
 		{
@@ -56,7 +47,7 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string output = game.Run(Commands(PastTutorial, "tap OnClickHint", CompletedTab));
+				string output = game.Run(Game.Join(PastTutorial, "tap OnClickHint", CompletedTab));
 				string screen = LastScreen(output);
 				Assert.Contains("scene: QuestScene", screen);
 				Assert.Contains(FirstHint, screen);
@@ -73,7 +64,7 @@ namespace Mahjong.Tests
 			using (var game = new Game())
 			{
 				// Two hints, two shuffles and How to Play read twice: three quests, each paid once.
-				string output = game.Run(Commands(PastTutorial,
+				string output = game.Run(Game.Join(PastTutorial,
 					Repeat(2, "tap OnClickHint", "tap OnClickShuffle", "wait 1"),
 					Repeat(2, "tap OnClickPause", "tap OnClickHowToPlay", "tap OnClickClose", "tap OnClickPlay"),
 					CompletedTab));
@@ -96,13 +87,13 @@ namespace Mahjong.Tests
 			{
 				// Nine of each in one game, nine in the next: only the first-use quests pay.
 				string[] nine = Repeat(9, "tap OnClickHint", "tap OnClickShuffle", "wait 1");
-				string output = game.Run(Commands(PastTutorial, nine,
+				string output = game.Run(Game.Join(PastTutorial, nine,
 					"tap OnClickPause", "tap OnClickRestart", "tap OnClickYes", "wait 3", nine, "show"));
 				Assert.Equal(2, Paid(output));
 				Assert.Contains("CoinUI/txtCoin: 20", LastScreen(output));
 
 				// The tenth in a game pays both ten-in-a-game quests.
-				output = game.Run(Commands("scene PlayScene 0 1", "wait 3",
+				output = game.Run(Game.Join("scene PlayScene 0 1", "wait 3",
 					Repeat(10, "tap OnClickHint", "tap OnClickShuffle", "wait 1"), CompletedTab));
 				Assert.Equal(2, Paid(output));
 				Assert.Contains(TenHints, LastScreen(output));
@@ -116,10 +107,10 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Commands(PastTutorial, "tap OnClickHint", CompletedTab));
+				game.Run(Game.Join(PastTutorial, "tap OnClickHint", CompletedTab));
 
 				// Next start: the hint quest is still done and seen, a new hint pays nothing, rating pays once.
-				string output = game.Run(Commands("tap OnClickRate", "tap OnClickRate",
+				string output = game.Run(Game.Join("tap OnClickRate", "tap OnClickRate",
 					"scene PlayScene 0 1", "wait 3", "tap OnClickHint", CompletedTab));
 				string screen = LastScreen(output);
 				Assert.Equal(1, Paid(output));
@@ -142,13 +133,13 @@ namespace Mahjong.Tests
 			using (var game = new Game())
 			{
 				// A tile tap restarts the minute; a paused minute is not play.
-				string output = game.Run(Commands(PastTutorial, "wait 50", "tile 0 0 0", "wait 50",
+				string output = game.Run(Game.Join(PastTutorial, "wait 50", "tile 0 0 0", "wait 50",
 					"tap OnClickPause", "wait 70", "tap OnClickPlay", InProgressTab));
 				Assert.Equal(0, Paid(output));
 				Assert.Contains(Idle, output);
 				Assert.Contains("descText: ???", output);
 
-				output = game.Run(Commands("scene PlayScene 0 1", "wait 61", "wait 61", CompletedTab));
+				output = game.Run(Game.Join("scene PlayScene 0 1", "wait 61", "wait 61", CompletedTab));
 				Assert.Equal(1, Paid(output));
 				Assert.Contains(Idle, LastScreen(output));
 				Assert.Contains("descText: No input over a minute in a game.", LastScreen(output));
@@ -167,8 +158,7 @@ namespace Mahjong.Tests
 					.Select(i => string.Format(record, 1 + i / 4, i % 4, i < 32 ? 3 : 1))));
 
 				// Winning it again keeps the total and pays nothing more; the tutorial's own hints count for nothing.
-				string[] win = PastTutorial.Take(11).ToArray();
-				string output = game.Run(Commands(win, "tap OnClickReplay", "wait 3", PastTutorial, CompletedTab, "tap OnToggleTap inProgressTap", "show"));
+				string output = game.Run(Game.Join(Game.WinTutorial, "tap OnClickReplay", "wait 3", PastTutorial, CompletedTab, "tap OnToggleTap inProgressTap", "show"));
 				Assert.Equal(1, Paid(output));
 				string completed = output.Substring(output.IndexOf("scene: QuestScene"));
 				completed = completed.Substring(0, completed.IndexOf("scene: ", 1));

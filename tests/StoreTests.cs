@@ -16,20 +16,6 @@ namespace Mahjong.Tests
 	/// </summary>
 	public class StoreTests
 	{
-		/// <summary>
-		/// Wins the first run's tutorial board, so later starts open MainScene.
-		/// </summary>
-		static readonly string[] Tutorial =
-		{
-			"tile 1 0 1", "tile 11 0 1", "tile 3 0 1", "tile 9 0 1", "tile 5 0 1", "tile 7 0 1",
-			"tile 2 0 0", "tile 8 0 0", "tile 4 0 0", "tile 6 0 0", "wait 3",
-		};
-
-		static string[] Screens(string output)
-		{
-			return output.Split("scene: ").Skip(1).Select(s => "scene: " + s).ToArray();
-		}
-
 		static string Popups(string screen)
 		{
 			return screen.Split('\n')[1];
@@ -53,11 +39,11 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Tutorial);
+				game.Run(Game.WinTutorial);
 				string output = game.Run("tap OnClickShop", "show", "item CoinStoreItem 0", "show", "wait 3", "show",
 					"item CoinStoreItem 0 OnClickAdfreeIcon", "show", "tap OnClickOK", "tap OnToggleTap Coin", "show",
 					"tap OnClickRestore", "tap OnClickClose", "show");
-				string[] screens = Screens(output);
+				string[] screens = Game.Scenes(output);
 
 				Assert.Equal("popups: StorePopup", Popups(screens[0]));
 				Assert.Contains("MainScene/CoinUI/txtCoin: 0", screens[0]);
@@ -86,12 +72,12 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Tutorial);
+				game.Run(Game.WinTutorial);
 				string output = game.Run("popup PushAlarmPopup 700coins", "show", "tap OnClickGet",
 					"popup CoinSystemNoticePopup 50", "show", "tap OnClickClose", "show",
 					"popup DailyAlarmPopup", "tap OnClickOK", "popup DailyAlarmPopup", "key escape",
 					"popup TipPopup", "show", "tap OnClickOK", "popup UpdatePopup", "tap OnClickOK");
-				string[] screens = Screens(output);
+				string[] screens = Game.Scenes(output);
 
 				// The push message's shop item is credited on entry and the message is used.
 				Assert.Contains("MainScene/CoinUI/txtCoin: 700", screens[0]);
@@ -117,11 +103,11 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run(Tutorial);
+				game.Run(Game.WinTutorial);
 				// Bundle 2 bought, all of bundle 1's packs bought one by one, two of bundle 3's three.
 				File.AppendAllText(Path.Combine(game.DataPath, "PlayerPrefs.txt"), "s\twallet\t{\"harmonybalancelifecoin_bundle2\":1,"
 					+ "\"lake_package\":1,\"mountain_package\":1,\"fire_package\":1,\"forest_package\":1,\"rain_package\":1}\n");
-				string[] screens = Screens(game.Run("tap OnClickShop", "show", "tap OnClickClose", "tap OnClickShop", "show"));
+				string[] screens = Game.Scenes(game.Run("tap OnClickShop", "show", "tap OnClickClose", "tap OnClickShop", "show"));
 
 				Assert.Equal("3", Bundles(screens[0]));
 				Assert.Equal("10 200 700 1000 1500 3000", Offers(screens[0]));
@@ -136,10 +122,10 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string output = game.Run(Tutorial.Concat(new[] { "tap OnClickNext", "wait 3", "show", "tap OnClickShop", "wait 5", "show",
+				string output = game.Run(Game.WinTutorial.Concat(new[] { "tap OnClickNext", "wait 3", "show", "tap OnClickShop", "wait 5", "show",
 					"item CoinStoreItem 1", "key escape", "show", "tap OnClickShop", "item BundleStoreItem 0", "key escape", "wait 2", "show",
 					"tap OnClickShop", "item CoinStoreItem 0", "wait 3", "key escape", "show" }).ToArray());
-				string[] screens = Screens(output);
+				string[] screens = Game.Scenes(output);
 				string time = Regex.Match(screens[0], @"playTime: (\S+)").Value;
 
 				Assert.Contains("PlayOverlay/topUIRoot/CoinUI/txtCoin: 0", screens[0]);
