@@ -201,6 +201,7 @@ public static class Program
 		GameObject scene = Scene.CurrentScene();
 		Console.WriteLine("scene: " + (scene != null ? scene.name : "-"));
 		Console.WriteLine("popups: " + string.Join(" > ", Scene.PopupNames));
+		Console.WriteLine("sound: music " + (BMSoundHelper.EnableBGM ? "on" : "off") + ", effects " + (BMSoundHelper.EnableSFX ? "on" : "off"));
 		foreach (GameObject root in EngineHost.Roots.Where(r => r.activeInHierarchy))
 			Print(root, root.name);
 	}

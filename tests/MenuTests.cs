@@ -144,6 +144,7 @@ namespace Mahjong.Tests
 				Assert.DoesNotContain(" dim", boards[0]);
 				Assert.Contains("PausePopup/musicToggle: on", screens[2]);
 				Assert.Contains("PausePopup/soundToggle: off", screens[2]);
+				Assert.Contains("sound: music on, effects off", screens[2]);
 				Assert.Contains("timerRoot/playTime", screens[2]);
 				Assert.DoesNotContain("missionText", screens[2]);
 				Assert.Contains("UNMATCHABLE dim", boards[1]);

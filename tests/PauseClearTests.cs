@@ -116,6 +116,7 @@ namespace Mahjong.Tests
 				Assert.StartsWith("PlayScene\npopups: PausePopup > HowToPlayPopup\n", screens[6]);
 				Assert.Equal("off", Shown(screens[6], "PausePopup/musicToggle"));
 				Assert.Equal("off", Shown(screens[6], "PausePopup/soundToggle"));
+				Assert.Contains("sound: music off, effects off", screens[6]);
 				Assert.Equal("howtoplay_1", Shown(screens[6], "page0"));
 				Assert.Null(Shown(screens[6], "leftBtn"));
 				Assert.Equal("howtoplay_2", Shown(screens[7], "page1"));

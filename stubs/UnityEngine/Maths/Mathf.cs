@@ -19,9 +19,6 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random();
 
-		/// <summary>Restarts the sequence, so the same seed gives the same numbers.</summary>
-		public static void InitState(int seed) { rng = new System.Random(seed); }
-
 		/// <summary>min inclusive, max exclusive; min when max is not above min.</summary>
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
 
