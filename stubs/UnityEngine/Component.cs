@@ -109,8 +109,6 @@ namespace UnityEngine
 		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-		public void SetParent(Transform parent) { SetParent(parent, true); }
-
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
 			Vector3 worldPosition = position, worldScale = lossyScale;
