@@ -59,7 +59,8 @@ public class tk2dSprite : tk2dBaseSprite
 {
 }
 
-public class tk2dSlicedSprite : tk2dBaseSprite
+/// <summary>The sliced and tiled sprites: sized in pixels.</summary>
+public abstract class tk2dPixelSizedSprite : tk2dBaseSprite
 {
 	Vector2 _dimensions = new Vector2(50f, 50f);
 
@@ -80,23 +81,10 @@ public class tk2dSlicedSprite : tk2dBaseSprite
 	}
 }
 
-public class tk2dTiledSprite : tk2dBaseSprite
+public class tk2dSlicedSprite : tk2dPixelSizedSprite
 {
-	Vector2 _dimensions = new Vector2(50f, 50f);
+}
 
-	/// <summary>Size in pixels.</summary>
-	public Vector2 dimensions
-	{
-		get { return _dimensions; }
-		set
-		{
-			_dimensions = value;
-			UpdateMesh();
-		}
-	}
-
-	internal override Vector2 UnscaledSize
-	{
-		get { return new Vector2(_dimensions.x / PixelsPerUnit, _dimensions.y / PixelsPerUnit); }
-	}
+public class tk2dTiledSprite : tk2dPixelSizedSprite
+{
 }
