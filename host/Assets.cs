@@ -70,6 +70,14 @@ public static class Assets
 	}
 
 	/// <summary>
+	/// A placeholder sprite of that name on the child, so the screen tells the part is shown.
+	/// </summary>
+	static void Sprite(GameObject go, string child, string sprite)
+	{
+		Child(go, child).AddComponent<tk2dSprite>().SetSprite(sprite);
+	}
+
+	/// <summary>
 	/// The values a scene or prefab would hold.
 	/// </summary>
 	static void Setup(GameObject go)
@@ -85,10 +93,8 @@ public static class Assets
 			typeof(EditorOverlayHandler).GetField("tileMold", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go.GetComponent<EditorOverlayHandler>(), Resources.Load("LevelEditor/Tile"));
 			break;
 		case "Tile":
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<tk2dUIItem>();
-			break;
 		case "TileUI":
+		case "DayItem":
 			go.AddComponent<BoxCollider>();
 			go.AddComponent<tk2dUIItem>();
 			break;
@@ -110,32 +116,28 @@ public static class Assets
 			}
 			break;
 		case "QuestItem":
-			Child(go, "newBadge").AddComponent<tk2dSprite>().SetSprite("badge_new");
+			Sprite(go, "newBadge", "badge_new");
 			break;
 		case "QuestScene":
-			Child(go, "questNoticeBadge").AddComponent<tk2dSprite>().SetSprite("badge_new");
-			break;
-		case "DayItem":
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<tk2dUIItem>();
+			Sprite(go, "questNoticeBadge", "badge_new");
 			break;
 		case "DailyScene":
-			Child(go, "startBtnBlocker").AddComponent<tk2dSprite>().SetSprite("input_blocker");
-			Child(go, "startIcon").AddComponent<tk2dSprite>().SetSprite("icon_video");
-			Child(go, "rightBtn").AddComponent<tk2dSprite>().SetSprite("btn_right");
-			Child(go, "leftBtn").AddComponent<tk2dSprite>().SetSprite("btn_left");
+			Sprite(go, "startBtnBlocker", "input_blocker");
+			Sprite(go, "startIcon", "icon_video");
+			Sprite(go, "rightBtn", "btn_right");
+			Sprite(go, "leftBtn", "btn_left");
 			break;
 		case "DailyPaint":
-			Child(go, "badge").AddComponent<tk2dSprite>().SetSprite("daily_complete_badge");
+			Sprite(go, "badge", "daily_complete_badge");
 			break;
 		case "ContinuePopup":
-			Child(go, "buttonsWithAd").AddComponent<tk2dSprite>().SetSprite("continue_btn_ad");
-			Child(go, "buttonsWithNoAd").AddComponent<tk2dSprite>().SetSprite("continue_btn_free");
+			Sprite(go, "buttonsWithAd", "continue_btn_ad");
+			Sprite(go, "buttonsWithNoAd", "continue_btn_free");
 			break;
 		case "ClearPopup":
 			Child(go, "bestBadge").GetComponent<tk2dSprite>().SetSprite("clear_best_badge");
-			Child(go, "nextBtn").AddComponent<tk2dSprite>().SetSprite("clear_btn_next");
-			Child(go, "exitBtn").AddComponent<tk2dSprite>().SetSprite("clear_btn_exit");
+			Sprite(go, "nextBtn", "clear_btn_next");
+			Sprite(go, "exitBtn", "clear_btn_exit");
 			break;
 		case "HowToPlayPopup":
 			tk2dUIScrollPage help = Child(go, "pager").GetComponent<tk2dUIScrollPage>();
@@ -150,20 +152,20 @@ public static class Assets
 				help.customPages[i].AddComponent<tk2dSprite>().SetSprite("howtoplay_" + (i + 1));
 			}
 			help.PageCount = help.customPages.Length;
-			Child(go, "rightBtn").AddComponent<tk2dSprite>().SetSprite("btn_right");
-			Child(go, "leftBtn").AddComponent<tk2dSprite>().SetSprite("btn_left");
+			Sprite(go, "rightBtn", "btn_right");
+			Sprite(go, "leftBtn", "btn_left");
 			break;
 		case "MainScene":
 			Child(go, "startBtn").AddComponent<BoxCollider>();
-			Child(go, "withAdLayout").AddComponent<tk2dSprite>().SetSprite("main_layout_ad");
-			Child(go, "withoutAdLayout").AddComponent<tk2dSprite>().SetSprite("main_layout_noad");
+			Sprite(go, "withAdLayout", "main_layout_ad");
+			Sprite(go, "withoutAdLayout", "main_layout_noad");
 			break;
 		case "PackageItem":
 			Child(go, "starCount").transform.SetParent(Child(go, "starCountRoot").transform, false);
 			Child(go, "unlockConditionText").transform.SetParent(Child(go, "unlockCondition").transform, false);
 			Child(go, "completeStateText").transform.SetParent(Child(go, "completeState").transform, false);
-			Child(go, "locked").AddComponent<tk2dSprite>().SetSprite("package_lock");
-			Child(go, "badge").AddComponent<tk2dSprite>().SetSprite("badge_new");
+			Sprite(go, "locked", "package_lock");
+			Sprite(go, "badge", "badge_new");
 			break;
 		case "PackageLockPopup":
 			Child(go, "rightText").AddComponent<tk2dTextMesh>();
@@ -181,17 +183,17 @@ public static class Assets
 			go.AddComponent<tk2dSprite>().SetSprite("coin_get");
 			break;
 		case "TipPopup":
-			Child(go, "beforeBuying").AddComponent<tk2dSprite>().SetSprite("tip_before_buying");
-			Child(go, "afterBuying").AddComponent<tk2dSprite>().SetSprite("tip_after_buying");
+			Sprite(go, "beforeBuying", "tip_before_buying");
+			Sprite(go, "afterBuying", "tip_after_buying");
 			break;
 		case "LevelScene":
 			tk2dUIScrollPage pager = Child(go, "pager").GetComponent<tk2dUIScrollPage>();
 			pager.packageWidth = 3;
 			pager.packageHeight = 4;
 			typeof(tk2dUIScrollPage).GetField("levelPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pager, "LevelItem");
-			Child(go, "rightBtn").AddComponent<tk2dSprite>().SetSprite("btn_right");
-			Child(go, "leftBtn").AddComponent<tk2dSprite>().SetSprite("btn_left");
-			Child(go, "blocker").AddComponent<tk2dSprite>().SetSprite("input_blocker");
+			Sprite(go, "rightBtn", "btn_right");
+			Sprite(go, "leftBtn", "btn_left");
+			Sprite(go, "blocker", "input_blocker");
 			break;
 		case "LevelItem":
 			go.AddComponent<BoxCollider>();
