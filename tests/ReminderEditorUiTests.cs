@@ -32,20 +32,19 @@ namespace Mahjong.Tests
 		public void GoingToTheBackgroundSetsTomorrowsReminderAndComingBackCancelsIt()
 		{
 			using (var game = new Game())
-				Assert.Equal("set cancelled set", Alarms(game.Run("pause", "resume", "pause", "quit")));
+				Assert.Equal("cancelled set cancelled set", Alarms(game.Run("pause", "resume", "pause", "quit")));
 		}
 
 		[Fact]
-		public void ReminderOnlyWhenSwitchedOnAndNotAlreadySet()
+		public void ReminderAfterARestartOnlyWhenSwitchedOnAndNotAlreadySet()
 		{
 			using (var game = new Game())
 			{
 				// Already set by the first pause: neither a second pause nor the quit sets another.
-				Assert.Equal("set", Alarms(game.Run("pause", "pause", "quit")));
-				// Still set from the last run (it fires tomorrow): nothing new.
-				Assert.Equal("", Alarms(game.Run("pause")));
-				Assert.Equal("cancelled set", Alarms(game.Run("resume", "quit")));
-				Assert.Equal("cancelled", Alarms(game.Run("resume", "popup SettingPopup", "tap OnClickNotificationToggle notiToggle",
+				Assert.Equal("cancelled set", Alarms(game.Run(Game.Join(Game.WinTutorial, "pause", "pause", "quit"))));
+				// The start cancels the last run's reminder, so the next pause sets it again.
+				Assert.Equal("cancelled set cancelled set", Alarms(game.Run("pause", "resume", "quit")));
+				Assert.Equal("cancelled", Alarms(game.Run("tap OnClickSetting", "tap OnClickNotificationToggle notiToggle",
 					"tap OnClickClose", "pause", "quit")));
 			}
 		}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Component, Behaviour, MonoBehaviour (messages, coroutines) and Transform/RectTransform (local position, rotation and scale under a parent).
+// Stand-in for UnityEngine's Component, Behaviour, MonoBehaviour (messages, with OnApplicationPause(false) after Awake; coroutines) and Transform/RectTransform (local position, rotation and scale under a parent).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -54,6 +54,7 @@ namespace UnityEngine
 				awoken = true;
 				EngineHost.live.Add(this);
 				EngineHost.Call(this, "Awake");
+				EngineHost.Call(this, "OnApplicationPause", false, true);
 			}
 			if (enabled && !enableSent && gameObject.alive)
 			{
