@@ -18,7 +18,7 @@ public static class Assets
 		"FeedbackPopup", "HavingFunPopup", "HowToPlayPopup", "NewBoardPopup", "PackageClearPopup",
 		"PackageLockPopup", "PausePopup", "PushAlarmPopup", "RatePopup", "SettingPopup", "StorePopup", "TipPopup",
 		"UpdatePopup",
-		"TileUI", "PackageItem", "LevelItem", "DayItem", "DailyPaint", "DailyPiece", "QuestItem", "QuestBanner",
+		"TileUI", "PackageItem", "LevelItem", "DayItem", "DailyPaint", "DailyPiece", "QuestItem",
 		"CoinStoreItem", "BundleStoreItem", "CoinUI", "CoinGetAnim", "BlockMatch", "CoinSystem/CoinDrop",
 	};
 

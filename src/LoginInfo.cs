@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 
 /// <summary>
 /// JSON shape for a login status response; the field name must match the JSON key.

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 
 /// <summary>
 /// JSON shape for the player profile; field names match the JSON keys, and picture.data holds the

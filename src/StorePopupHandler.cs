@@ -383,7 +383,7 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                 Scene.SendMessage<PackageSceneHandler>("UpdatePackageList");
                 break;
             case "LevelScene":
-                Scene.SendMessage<LevelSceneHandler>("SwitchUIWithAd", false);
+                Scene.SendMessage<MainSceneHandler>("SwitchUIWithAd", false);
                 break;
         }
     }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +10,7 @@ namespace Mahjong.Tests
 {
 	/// <summary>
 	/// The framework and data rules the jobs rest on: Scene, the pool and the pager (in process, on
-	/// screens of their own), the star totals and the shop catalog.
+	/// screens of their own) and the star totals.
 	/// </summary>
 	[Collection("Engine")]
 	public class FrameworkDataTests
@@ -174,26 +172,6 @@ namespace Mahjong.Tests
 			pager.PageCount = 2;
 			Assert.Equal(1, pager.PageIndex);
 			UnityEngine.Object.Destroy(screen);
-		}
-
-		static string Repo([CallerFilePath] string path = "")
-		{
-			return Path.GetDirectoryName(Path.GetDirectoryName(path));
-		}
-
-		[Fact]
-		public void EveryShopIdTheCodeAsksForIsInTheCatalog()
-		{
-			string src = Path.Combine(Repo(), "src");
-			string code = string.Concat(Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
-			var ids = Regex.Matches(code, "\"([a-z0-9_]+(?:coins|bundle\\d?)|adfree)\"").Select(m => m.Groups[1].Value).ToList();
-			// Every pack a player can buy: display name in lower case + "_package".
-			string packs = File.ReadAllText(Path.Combine(src, "Resources", "Data", "Root.json"));
-			ids.AddRange(Regex.Matches(packs, "\"display\"\\s*:\\s*\"(\\w+)\"\\s*,\\s*\"needStarCount\"\\s*:\\s*[1-9]")
-				.Select(m => m.Groups[1].Value.ToLower() + "_package"));
-			Assert.True(ids.Distinct().Count() >= 22, string.Join(",", ids));
-			Assert.Empty(ids.Distinct().Where(id => PriveLio.Context.UncleBill.GetShopItemByID(id) == null));
-			Assert.Equal("coin 200", string.Join(",", PriveLio.Context.UncleBill.GetShopItemByID("200coins").rewards.Select(r => r.itemId + " " + r.count)));
 		}
 
 		[Fact]

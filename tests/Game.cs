@@ -40,14 +40,6 @@ namespace Mahjong.Tests
 			return ("\n" + output).Split("\nscene: ").Skip(1).ToArray();
 		}
 
-		/// <summary>
-		/// The output cut at each "scene: ", each part starting with it.
-		/// </summary>
-		public static string[] Scenes(string output)
-		{
-			return output.Split("scene: ").Skip(1).Select(s => "scene: " + s).ToArray();
-		}
-
 		public string Run(params string[] commands)
 		{
 			return RunWith(null, commands);

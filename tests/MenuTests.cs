@@ -52,10 +52,10 @@ namespace Mahjong.Tests
 				game.Run(Game.WinTutorial);
 				string output = game.Run("show", "tap OnClickContact", "tap OnClickRemoveAd", "show", "tap OnClickRestore", "tap OnClickRate",
 					"key escape", "show", "tap OnClickPlayOn", "show", "key escape", "tap OnClickClose", "key escape", "tap OnClickQuit", "show");
-				string[] screens = Game.Scenes(output);
+				string[] screens = Game.Screens(output);
 
 				Assert.Equal(4, screens.Length);
-				Assert.StartsWith("scene: MainScene\npopups: \n", screens[0]);
+				Assert.StartsWith("MainScene\npopups: \n", screens[0]);
 				Assert.Contains("[mail] open a feedback mail", output);
 				Assert.Contains("[billing] buy 'adfree': not paid", output);
 				Assert.Contains("withAdLayout: main_layout_ad", screens[1]);
@@ -63,8 +63,8 @@ namespace Mahjong.Tests
 				Assert.Contains("[billing] restore purchases: nothing to restore", output);
 				Assert.Contains("[billing] open the game's store page", output);
 				Assert.Contains("\"isRated\":true", Prefs(game));
-				Assert.StartsWith("scene: MainScene\npopups: ExitPopup\n", screens[2]);
-				Assert.StartsWith("scene: MainScene\npopups: \n", screens[3]);
+				Assert.StartsWith("MainScene\npopups: ExitPopup\n", screens[2]);
+				Assert.StartsWith("MainScene\npopups: \n", screens[3]);
 				Assert.Contains("[native] quit the application", output);
 			}
 		}
@@ -75,7 +75,7 @@ namespace Mahjong.Tests
 			using (var game = new Game())
 			{
 				game.Run(Game.WinTutorial);
-				string[] screens = Game.Scenes(game.Run("tap OnClickStart", "show", "item PackageItem 1", "show", "tap OnClickOK", "show",
+				string[] screens = Game.Screens(game.Run("tap OnClickStart", "show", "item PackageItem 1", "show", "tap OnClickOK", "show",
 					"item PackageItem 0", "show", "key escape", "tap OnClickBack", "show"));
 
 				Assert.Contains("starCount: 3/39\n", Pack(screens[0], "CLASSIC"));
@@ -89,7 +89,7 @@ namespace Mahjong.Tests
 				Assert.Contains("popups: \n", screens[2]);
 				Assert.Contains("unlockConditionText: 6 to unlock", screens[2]);
 				Assert.Contains("packageNameText: CLASSIC", screens[3]);
-				Assert.StartsWith("scene: MainScene", screens[4]);
+				Assert.StartsWith("MainScene", screens[4]);
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace Mahjong.Tests
 			using (var game = new Game())
 			{
 				game.Run(Game.WinTutorial);
-				string[] screens = Game.Scenes(game.Run("tap OnClickStart", "item PackageItem 0", "show", "tap OnClickRight", "show",
+				string[] screens = Game.Screens(game.Run("tap OnClickStart", "item PackageItem 0", "show", "tap OnClickRight", "show",
 					"tap OnClickLeft", "item LevelItem 2", "show", "tap OnClickBack", "show", "item PackageItem 0", "item LevelItem 1", "show"));
 
 				Assert.Contains("pageCountText: 1/2", screens[0]);
@@ -114,9 +114,9 @@ namespace Mahjong.Tests
 				Assert.Contains("leftBtn", screens[1]);
 				Assert.DoesNotContain("rightBtn", screens[1]);
 				Assert.DoesNotContain("blocker", screens[1]);
-				Assert.StartsWith("scene: LevelScene", screens[2]);
-				Assert.StartsWith("scene: PackageScene", screens[3]);
-				Assert.StartsWith("scene: PlayScene", screens[4]);
+				Assert.StartsWith("LevelScene", screens[2]);
+				Assert.StartsWith("PackageScene", screens[3]);
+				Assert.StartsWith("PlayScene", screens[4]);
 				Assert.Contains("matchablePair: CLASSIC-2", screens[4]);
 			}
 		}
@@ -133,7 +133,7 @@ namespace Mahjong.Tests
 				string output = game.Run("tap OnClickSetting", "show", "tap OnClickClose", "tap OnClickStart", "item PackageItem 0",
 					"item LevelItem 0", "wait 2", "show", "board", "tap OnClickPause", "tap OnClickSetting", "tap OnClickMusicToggle musicToggle",
 					"tap OnClickFreeTileToggle freeTileToggle", "tap OnClickShowTimeToggle showTimeToggle", "show", "board");
-				string[] screens = Game.Scenes(output);
+				string[] screens = Game.Screens(output);
 				string[] boards = output.Split("camera zoom").Skip(1).ToArray();
 
 				Assert.Contains("[billing] restore purchases: nothing to restore", first);
@@ -157,7 +157,7 @@ namespace Mahjong.Tests
 			using (var game = new Game())
 			{
 				game.Run(Game.WinTutorial);
-				string[] screens = Game.Scenes(game.Run(new[] { "tap OnClickStart", "item PackageItem 0" }.Concat(SecondLevel)
+				string[] screens = Game.Screens(game.Run(new[] { "tap OnClickStart", "item PackageItem 0" }.Concat(SecondLevel)
 					.Concat(new[] { "key escape", "key escape", "show", "item PackageItem 1", "show", "key escape", "show" }).ToArray()));
 
 				// Six stars open LAKE, marked new until it is entered; two of 13 levels read 15%.
@@ -173,7 +173,7 @@ namespace Mahjong.Tests
 
 				// A purchase record opens MOUNTAIN without its 20 stars; FIRE stays locked.
 				Seed(game, "wallet", "{\"mountain_package\":1}");
-				string list = Game.Scenes(game.Run("tap OnClickStart", "show"))[0];
+				string list = Game.Screens(game.Run("tap OnClickStart", "show"))[0];
 				Assert.Contains("completeStateText: 0% completed\n", Pack(list, "MOUNTAIN"));
 				Assert.DoesNotContain("unlock", Pack(list, "MOUNTAIN"));
 				Assert.Contains("unlockConditionText: 30 to unlock", Pack(list, "FIRE"));
@@ -190,7 +190,7 @@ namespace Mahjong.Tests
 				// The last played level 13 is on the second page, with its best time and two stars.
 				Seed(game, "pack_0", "{\"isLocked\":false,\"lastLevelIndex\":12}",
 					"level_0_12", "{\"isOpened\":true,\"earnedStar\":2,\"clearCount\":1,\"bestTime\":75}");
-				string[] screens = Game.Scenes(game.Run("tap OnClickStart", "item PackageItem 0", "show"));
+				string[] screens = Game.Screens(game.Run("tap OnClickStart", "item PackageItem 0", "show"));
 				Assert.Contains("pageCountText: 2/2", screens[0]);
 				Assert.Contains("page1/LevelItem/bestTime: Best 01:15", screens[0]);
 				Assert.Contains("star2: top_star_n\n  sprite _SceneRoot/LevelScene/pager/pageRoot/page1/LevelItem/star3: top_star_d", screens[0]);
@@ -199,7 +199,7 @@ namespace Mahjong.Tests
 				Seed(game, "pack_0", "{\"isLocked\":false,\"lastLevelIndex\":4}",
 					"level_0_4", "{\"isOpened\":true,\"earnedStar\":1,\"clearCount\":1,\"bestTime\":40}",
 					"level_0_5", "{\"isOpened\":false}");
-				screens = Game.Scenes(game.Run("tap OnClickStart", "item PackageItem 0", "show", "item LevelItem 5", "show"));
+				screens = Game.Screens(game.Run("tap OnClickStart", "item PackageItem 0", "show", "item LevelItem 5", "show"));
 				Assert.Contains("pageCountText: 1/2", screens[0]);
 				Assert.Contains("matchablePair: CLASSIC-6", screens[1]);
 			}
@@ -216,9 +216,9 @@ namespace Mahjong.Tests
 
 				game.RunWith("1.1", Game.WinTutorial);
 				Assert.Contains("scene: MainScene\npopups: \n", game.RunWith("1.1", "show"));
-				string[] screens = Game.Scenes(game.RunWith("1.2", "show", "tap OnClickOK", "show"));
-				Assert.StartsWith("scene: MainScene\npopups: UpdatePopup\n", screens[0]);
-				Assert.StartsWith("scene: MainScene\npopups: \n", screens[1]);
+				string[] screens = Game.Screens(game.RunWith("1.2", "show", "tap OnClickOK", "show"));
+				Assert.StartsWith("MainScene\npopups: UpdatePopup\n", screens[0]);
+				Assert.StartsWith("MainScene\npopups: \n", screens[1]);
 				Assert.Contains("scene: MainScene\npopups: \n", game.RunWith("1.2", "show"));
 			}
 		}

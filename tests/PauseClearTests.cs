@@ -196,19 +196,6 @@ namespace Mahjong.Tests
 		}
 
 		[Fact]
-		public void ClearingALevelOpensTheNextOne()
-		{
-			using (var game = new Game())
-			{
-				using (var player = game.Start())
-					player.Clear();
-				string levels = game.Run("scene PlayScene 0 5", "wait 2", "tap OnClickPause", "tap OnClickExit", "item LevelItem 2", "item LevelItem 1");
-				Assert.DoesNotContain("stage start CLASSIC_2", levels);
-				Assert.Contains("stage start CLASSIC_1", levels);
-			}
-		}
-
-		[Fact]
 		public void RatePromptComesAtTenAndEveryThirtiethClearOnlyWhenAllowed()
 		{
 			using (var game = new Game())

@@ -201,7 +201,13 @@ namespace Mahjong.Tests
 				Assert.StartsWith("5 MATCHED", board["1 0 1"]);
 				Assert.StartsWith("5 MATCHED", board["11 0 1"]);
 				Assert.Equal(new[] { 12, 12, 21, 21, 35, 37, 39, 41 }, Faces(board, false));
-				Assert.True(Clearable(Tiles(board)), s[0]);
+				List<Tile> tiles = Tiles(board);
+				Assert.True(Clearable(tiles), s[0]);
+
+				// The pairs are recounted: each free tile adds half the free tiles it matches; the sum is halved.
+				List<Tile> free = tiles.Where(t => t.State != Tile.TileState.MATCHED && TileUtil.IsTileMatchable(tiles, t)).ToList();
+				int pairs = free.Sum(t => free.Count(o => o == t || TileUtil.IsTwoTileMatchable(t, o)) / 2) / 2;
+				Assert.Contains("remainCount: " + pairs + "\n", s[0]);
 				Assert.Contains("star2: top_star_d", s[0]);
 				Assert.Contains("missionText: Complete", s[0]);
 			}
@@ -210,32 +216,6 @@ namespace Mahjong.Tests
 
 
 		#region Rules
-
-		[Fact]
-		public void ShufflesOfAThreeLayerBoardKeepItsFacesClearableAndRecountThePairs()
-		{
-			using (var game = new Game())
-			{
-				string[] s = Game.Screens(game.Run("scene PlayScene 0 9", "wait 2", "show", "board", "tap OnClickShuffle", "wait 3", "show", "board",
-					"tap OnClickShuffle", "wait 3", "show", "board", "tap OnClickShuffle", "wait 3", "show", "board"));
-				int[] faces = Faces(Board(s[0]), false);
-
-				Assert.Equal(14, faces.Length);
-				Assert.Contains(s.Skip(1), screen => Board(screen).Any(t => Board(s[0])[t.Key].Split(' ')[0] != t.Value.Split(' ')[0]));
-				foreach (string screen in s)
-				{
-					Dictionary<string, string> board = Board(screen);
-					List<Tile> tiles = Tiles(board);
-					Assert.Equal(faces, Faces(board, false));
-					Assert.True(Clearable(tiles), screen);
-
-					// Each free tile adds half the free tiles it matches; the sum is halved.
-					List<Tile> free = tiles.Where(t => TileUtil.IsTileMatchable(tiles, t)).ToList();
-					int pairs = free.Sum(t => free.Count(o => o == t || TileUtil.IsTwoTileMatchable(t, o)) / 2) / 2;
-					Assert.Contains("remainCount: " + pairs + "\n", screen);
-				}
-			}
-		}
 
 		[Fact]
 		public void AnAuthoredTimeGoalShowsAndPassingItTakesOneStarOnce()

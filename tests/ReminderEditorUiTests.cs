@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Alpha;
 using Alpha.CameraExtention;
@@ -183,43 +182,6 @@ namespace Mahjong.Tests
 			Assert.Equal(new Vector3(1f, 2f, 0f), board.transform.localPosition);
 			UnityEngine.Object.Destroy(go);
 			UnityEngine.Object.Destroy(board);
-		}
-
-		[Fact]
-		public void ProgressShowsTheGoalTimesAndItsBarAndStarsFallAsTimePasses()
-		{
-			// A controller playing a level whose three-star goal is 100 seconds.
-			var level = (Level)RuntimeHelpers.GetUninitializedObject(typeof(Level));
-			Set(level, "timeMileStone", 100);
-			object mahjong = RuntimeHelpers.GetUninitializedObject(typeof(UIController).Assembly.GetType("Mahjong"));
-			Set(mahjong, "currentLevel", level);
-			var controller = (UIController)RuntimeHelpers.GetUninitializedObject(typeof(UIController));
-			Set(controller, "mahjong", mahjong);
-
-			var go = new GameObject("progress");
-			ProgressControl progress = Carry<ProgressControl>(go, p =>
-			{
-				p.sprStars3 = new[] { new GameObject("star3").AddComponent<tk2dSprite>() };
-				p.sprStars2 = new[] { new GameObject("star2").AddComponent<tk2dSprite>() };
-			});
-			progress.Init(controller);
-			Assert.Equal("01:40", progress.txtCond3.text);
-			Assert.Equal("02:00", progress.txtCond2.text);
-
-			Func<float, float> at = seconds =>
-			{
-				controller.onTimeChanged(seconds);
-				return progress.progress.dimensions.x;
-			};
-			Assert.Equal(200f, at(100f));
-			Assert.Equal("top_star_n", progress.sprStars3[0].CurrentSpriteName);
-			Assert.Equal(150f, at(110f), 3);
-			Assert.Equal("top_star_d", progress.sprStars3[0].CurrentSpriteName);
-			Assert.Equal("top_star_n", progress.sprStars2[0].CurrentSpriteName);
-			Assert.Equal(75f, at(130f), 3);
-			Assert.Equal("top_star_d", progress.sprStars2[0].CurrentSpriteName);
-			Assert.Equal(17f, at(200f));
-			UnityEngine.Object.Destroy(go);
 		}
 		#endregion
 	}

@@ -43,7 +43,7 @@ namespace Mahjong.Tests
 				string output = game.Run("tap OnClickShop", "show", "item CoinStoreItem 0", "show", "wait 3", "show",
 					"item CoinStoreItem 0 OnClickAdfreeIcon", "show", "tap OnClickOK", "tap OnToggleTap Coin", "show",
 					"tap OnClickRestore", "tap OnClickClose", "show");
-				string[] screens = Game.Scenes(output);
+				string[] screens = Game.Screens(output);
 
 				Assert.Equal("popups: StorePopup", Popups(screens[0]));
 				Assert.Contains("MainScene/CoinUI/txtCoin: 0", screens[0]);
@@ -77,7 +77,7 @@ namespace Mahjong.Tests
 					"popup CoinSystemNoticePopup 50", "show", "tap OnClickClose", "show",
 					"popup DailyAlarmPopup", "tap OnClickOK", "popup DailyAlarmPopup", "key escape",
 					"popup TipPopup", "show", "tap OnClickOK", "popup UpdatePopup", "tap OnClickOK");
-				string[] screens = Game.Scenes(output);
+				string[] screens = Game.Screens(output);
 
 				// The push message's shop item is credited on entry and the message is used.
 				Assert.Contains("MainScene/CoinUI/txtCoin: 700", screens[0]);
@@ -107,7 +107,7 @@ namespace Mahjong.Tests
 				// Bundle 2 bought, all of bundle 1's packs bought one by one, two of bundle 3's three.
 				File.AppendAllText(Path.Combine(game.DataPath, "PlayerPrefs.txt"), "s\twallet\t{\"harmonybalancelifecoin_bundle2\":1,"
 					+ "\"lake_package\":1,\"mountain_package\":1,\"fire_package\":1,\"forest_package\":1,\"rain_package\":1}\n");
-				string[] screens = Game.Scenes(game.Run("tap OnClickShop", "show", "tap OnClickClose", "tap OnClickShop", "show"));
+				string[] screens = Game.Screens(game.Run("tap OnClickShop", "show", "tap OnClickClose", "tap OnClickShop", "show"));
 
 				Assert.Equal("3", Bundles(screens[0]));
 				Assert.Equal("10 200 700 1000 1500 3000", Offers(screens[0]));
@@ -125,7 +125,7 @@ namespace Mahjong.Tests
 				string output = game.Run(Game.WinTutorial.Concat(new[] { "tap OnClickNext", "wait 3", "show", "tap OnClickShop", "wait 5", "show",
 					"item CoinStoreItem 1", "key escape", "show", "tap OnClickShop", "item BundleStoreItem 0", "key escape", "wait 2", "show",
 					"tap OnClickShop", "item CoinStoreItem 0", "wait 3", "key escape", "show" }).ToArray());
-				string[] screens = Game.Scenes(output);
+				string[] screens = Game.Screens(output);
 				string time = Regex.Match(screens[0], @"playTime: (\S+)").Value;
 
 				Assert.Contains("PlayOverlay/topUIRoot/CoinUI/txtCoin: 0", screens[0]);

@@ -17,14 +17,6 @@ namespace Holoville.HOTween
 	/// <summary>Data handed to a TweenCallbackWParms.</summary>
 	public class TweenEvent
 	{
-		public readonly IHOTweenComponent tween;
-		public readonly object[] parms;
-
-		internal TweenEvent(IHOTweenComponent tween, object[] parms)
-		{
-			this.tween = tween;
-			this.parms = parms;
-		}
 	}
 
 	public static class HOTween
@@ -111,7 +103,6 @@ namespace Holoville.HOTween
 		internal bool paused = true, started, completed, inSequence;
 		internal TweenDelegate.TweenCallback onStart, onComplete;
 		internal TweenDelegate.TweenCallbackWParms onCompleteWParms;
-		internal object[] onCompleteParms;
 
 		public bool destroyed { get; private set; }
 
@@ -159,7 +150,7 @@ namespace Holoville.HOTween
 			if (onComplete != null)
 				onComplete();
 			if (onCompleteWParms != null)
-				onCompleteWParms(new TweenEvent(this, onCompleteParms));
+				onCompleteWParms(new TweenEvent());
 			if (!inSequence)
 				Kill();
 		}

@@ -25,7 +25,6 @@ namespace Holoville.HOTween
 		string id;
 		protected TweenDelegate.TweenCallback onStart, onComplete;
 		TweenDelegate.TweenCallbackWParms onCompleteWParms;
-		object[] onCompleteParms;
 
 		public T Id(string p_id)
 		{
@@ -33,10 +32,9 @@ namespace Holoville.HOTween
 			return (T)this;
 		}
 
-		public T OnComplete(TweenDelegate.TweenCallbackWParms p_function, params object[] p_funcParms)
+		public T OnComplete(TweenDelegate.TweenCallbackWParms p_function)
 		{
 			onCompleteWParms = p_function;
-			onCompleteParms = p_funcParms;
 			return (T)this;
 		}
 
@@ -46,7 +44,6 @@ namespace Holoville.HOTween
 			c.onStart = onStart;
 			c.onComplete = onComplete;
 			c.onCompleteWParms = onCompleteWParms;
-			c.onCompleteParms = onCompleteParms;
 		}
 	}
 

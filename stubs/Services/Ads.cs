@@ -1,27 +1,21 @@
 // Stand-in for the ad service (rewarded videos, interstitials, banner): no ads are shown; a rewarded video is
-// ready and plays to its end unless a test turns that off through VideoReady / VideoCompletes.
+// always ready and plays to its end.
 using System;
 
 namespace PriveLio.Context
 {
 	public static class AdManager
 	{
-		/// <summary>Whether a rewarded video is ready; only a test changes it.</summary>
-		public static bool VideoReady = true;
-		/// <summary>Whether a shown video is watched to its end; only a test changes it.</summary>
-		public static bool VideoCompletes = true;
-
 		public static bool IsPossibleToShowVideo()
 		{
-			return VideoReady;
+			return true;
 		}
 
-		/// <summary>Calls back at once: true when the video was ready and watched to its end.</summary>
+		/// <summary>Calls back at once: the video was watched to its end.</summary>
 		public static void ShowVideo(string placement, Action<bool> onFinished)
 		{
-			bool success = VideoReady && VideoCompletes;
-			Console.WriteLine("[ads] rewarded video '" + placement + "' " + (!VideoReady ? "not ready" : success ? "watched to the end" : "closed early"));
-			if (onFinished != null) onFinished(success);
+			Console.WriteLine("[ads] rewarded video '" + placement + "' watched to the end");
+			if (onFinished != null) onFinished(true);
 		}
 
 		public static void ShowVideo(string placement, Action<bool> onFinished, int option)

@@ -1,4 +1,4 @@
-// Stand-in for the push message service: a message names the shop item it grants; using it only marks it used.
+// Stand-in for the push message service: a message names the shop item it grants; using it is only printed.
 using System;
 
 namespace PriveLio
@@ -9,12 +9,10 @@ namespace PriveLio
 		{
 			/// <summary>Shop item id the message grants.</summary>
 			public string item;
-			public bool used;
 		}
 
 		public static void UseMessage(Msg msg)
 		{
-			msg.used = true;
 			Console.WriteLine("[push] message '" + msg.item + "' used");
 		}
 	}

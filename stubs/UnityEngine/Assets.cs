@@ -52,9 +52,8 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string dataPath { get; internal set; } = AppContext.BaseDirectory.TrimEnd('/', '\\');
-		public static string persistentDataPath { get; internal set; } =
-			Environment.GetEnvironmentVariable("MAHJONG_DATA") ?? Path.Combine(Path.GetTempPath(), "mahjong");
-		public static string version { get; internal set; } = Environment.GetEnvironmentVariable("MAHJONG_VERSION") ?? "1.0";
+		public static string persistentDataPath { get; internal set; }
+		public static string version { get; internal set; }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
 		public static AsyncOperation LoadLevelAsync(string levelName)
@@ -75,7 +74,6 @@ namespace UnityEngine
 		internal AsyncOperation(string sceneName) { this.sceneName = sceneName; }
 
 		public float progress { get; private set; }
-		public bool isDone { get; private set; }
 		public bool allowSceneActivation { get; set; } = true;
 
 		internal void Advance()
@@ -86,7 +84,6 @@ namespace UnityEngine
 			{
 				EngineHost.loading.Remove(this);
 				progress = 1f;
-				isDone = true;
 				EngineHost.LoadScene(sceneName);
 			}
 		}

@@ -112,9 +112,7 @@ namespace UnityEngine
 
 	public sealed class Animator : Behaviour
 	{
-		string state;
-
-		public void Play(string stateName) { state = stateName; }
+		public void Play(string stateName) { }
 	}
 
 	public sealed class AudioClip : Object

@@ -1,17 +1,11 @@
 // Stand-in for 2D Toolkit's UI items (tk2dUIItem, tk2dUIBaseItemControl, tk2dUIToggleButton): the
-// press/release/click events and SendMessage wiring of a touchable item. No touch input here: the host
+// press/release/click events of a touchable item. No touch input here: the host
 // presses items through SimulateDown/SimulateUp/SimulateClick.
 using System;
 using UnityEngine;
 
 public class tk2dUIItem : MonoBehaviour
 {
-	/// <summary>Receiver of the SendMessageOn*MethodName messages (each sent with this item as argument).</summary>
-	public GameObject sendMessageTarget;
-	public string SendMessageOnDownMethodName = "";
-	public string SendMessageOnUpMethodName = "";
-	public string SendMessageOnClickMethodName = "";
-
 	public event Action OnDown;
 	public event Action OnUp;
 	public event Action OnClick;
@@ -32,7 +26,7 @@ public class tk2dUIItem : MonoBehaviour
 		}
 	}
 
-	/// <summary>Finger down on the item: OnDown, then the down message. False if it cannot be touched.</summary>
+	/// <summary>Finger down on the item: OnDown. False if it cannot be touched.</summary>
 	public bool SimulateDown()
 	{
 		if (!CanBeTouched)
@@ -40,13 +34,12 @@ public class tk2dUIItem : MonoBehaviour
 		isPressed = true;
 		if (OnDown != null)
 			OnDown();
-		DoSendMessage(SendMessageOnDownMethodName);
 		return true;
 	}
 
 	/// <summary>
-	/// Finger lifted over the pressed item: OnUp and the up message, then OnClick, OnClickUIItem and the
-	/// click message. False (nothing raised) if the item was not pressed.
+	/// Finger lifted over the pressed item: OnUp, then OnClick and OnClickUIItem. False (nothing raised)
+	/// if the item was not pressed.
 	/// </summary>
 	public bool SimulateUp()
 	{
@@ -55,12 +48,10 @@ public class tk2dUIItem : MonoBehaviour
 		isPressed = false;
 		if (OnUp != null)
 			OnUp();
-		DoSendMessage(SendMessageOnUpMethodName);
 		if (OnClick != null)
 			OnClick();
 		if (OnClickUIItem != null)
 			OnClickUIItem(this);
-		DoSendMessage(SendMessageOnClickMethodName);
 		return true;
 	}
 
@@ -69,36 +60,20 @@ public class tk2dUIItem : MonoBehaviour
 	{
 		return SimulateDown() && SimulateUp();
 	}
-
-	void DoSendMessage(string methodName)
-	{
-		if (sendMessageTarget != null && methodName.Length > 0)
-			sendMessageTarget.SendMessage(methodName, this);
-	}
 }
 
 /// <summary>Base of the controls driven by a tk2dUIItem.</summary>
 public class tk2dUIBaseItemControl : MonoBehaviour
 {
 	public tk2dUIItem uiItem;
-
-	/// <summary>Sends to the uiItem's sendMessageTarget, as tk2d does.</summary>
-	protected void DoSendMessage(string methodName, object parameter)
-	{
-		GameObject target = uiItem != null ? uiItem.sendMessageTarget : null;
-		if (target != null && methodName.Length > 0)
-			target.SendMessage(methodName, parameter);
-	}
 }
 
 /// <summary>
-/// Flips IsOn when its uiItem is clicked, then sends SendMessageOnToggleMethodName with itself. Setting
-/// IsOn from code sends nothing.
+/// Flips IsOn when its uiItem is clicked.
 /// </summary>
 public class tk2dUIToggleButton : tk2dUIBaseItemControl
 {
 	[SerializeField] bool isOn = true;
-	public string SendMessageOnToggleMethodName = "";
 
 	public bool IsOn
 	{
@@ -121,6 +96,5 @@ public class tk2dUIToggleButton : tk2dUIBaseItemControl
 	void ButtonClick()
 	{
 		IsOn = !IsOn;
-		DoSendMessage(SendMessageOnToggleMethodName, this);
 	}
 }

@@ -1,13 +1,10 @@
 // Stand-in for 2D Toolkit's tk2dUIScrollableArea: keeps the content and visible lengths and the 0..1
-// scroll position (0 = top); a change of position sends SendMessageOnScrollMethodName. No swiping here:
-// the host scrolls by setting Value.
+// scroll position (0 = top). No swiping here.
 using UnityEngine;
 
 public class tk2dUIScrollableArea : MonoBehaviour
 {
 	public bool allowSwipeScrolling = true;
-	public GameObject sendMessageTarget;
-	public string SendMessageOnScrollMethodName = "";
 
 	float contentLength, visibleAreaLength, percent;
 
@@ -29,12 +26,7 @@ public class tk2dUIScrollableArea : MonoBehaviour
 		get { return percent; }
 		set
 		{
-			float v = contentLength > visibleAreaLength ? Mathf.Clamp(value, 0f, 1f) : 0f;
-			if (v == percent)
-				return;
-			percent = v;
-			if (sendMessageTarget != null && SendMessageOnScrollMethodName.Length > 0)
-				sendMessageTarget.SendMessage(SendMessageOnScrollMethodName, this);
+			percent = contentLength > visibleAreaLength ? Mathf.Clamp(value, 0f, 1f) : 0f;
 		}
 	}
 }

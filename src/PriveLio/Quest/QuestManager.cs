@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace PriveLio.Quest
@@ -13,15 +12,6 @@ namespace PriveLio.Quest
 		#region Variables
 
 		static List<Quest> quests = new List<Quest>();
-		#endregion
-
-
-		#region Events
-
-		/// <summary>
-		/// Raised when a quest becomes achieved; each returned routine runs as a coroutine.
-		/// </summary>
-		public static event Func<Quest, IEnumerator> OnAchievedQuest;
 		#endregion
 
 
@@ -66,25 +56,12 @@ namespace PriveLio.Quest
 			}
 		}
 
-		/// <summary>
-		/// The reward is saved before the listeners hear of the quest.
-		/// </summary>
 		internal static void OnQuestAchieved(Quest quest)
 		{
 			quest.EndTracking();
 
 			Wallet.Gain(quest.RewardItemName, quest.RewardCount);
 			Wallet.Save();
-
-			if (OnAchievedQuest == null)
-				return;
-
-			foreach (Func<Quest, IEnumerator> handler in OnAchievedQuest.GetInvocationList())
-			{
-				var routine = handler(quest);
-				if (routine != null)
-					TaskManager.StartCoroutine(routine);
-			}
 		}
 		#endregion
 	}
