@@ -62,10 +62,26 @@ public static class Program
 		return at >= 0 && at + 1 < args.Length ? args[at + 1] : Environment.GetEnvironmentVariable(env);
 	}
 
+	/// <summary>
+	/// The screens that nothing in the game opens, by the command that opens them; the rest are reached through the game's buttons.
+	/// </summary>
+	static readonly Dictionary<string, string[]> openedByName = new Dictionary<string, string[]>
+	{
+		{ "scene", new[] { "QuestScene", "DailyScene", "EditorScene" } },
+		{ "popup", new[] { "PushAlarmPopup", "CoinSystemNoticePopup", "DailyAlarmPopup" } },
+		{ "overlay", new[] { "EditorOverlay" } },
+	};
+
 	static void Run(string[] cmd)
 	{
 		if (cmd.Length == 0 || cmd[0].StartsWith("#"))
 			return;
+		string[] names;
+		if (openedByName.TryGetValue(cmd[0], out names) && !names.Contains(cmd[1]))
+		{
+			Console.WriteLine("[host] a button of the game leads to " + cmd[1]);
+			return;
+		}
 		switch (cmd[0])
 		{
 		case "tap": Tap(cmd[1], cmd.Length > 2 ? cmd[2] : null); break;

@@ -22,6 +22,14 @@ namespace Mahjong.Tests
 			"tile 2 0 0", "tile 8 0 0", "tile 4 0 0", "tile 6 0 0", "wait 2",
 		};
 
+		/// <summary>
+		/// From MainScene to a level as a player goes there: Start, the pack, then the level on the page it opens at.
+		/// </summary>
+		public static string[] PlayLevel(int pack, int level)
+		{
+			return new[] { "tap OnClickStart", "item PackageItem " + pack, "item LevelItem " + level };
+		}
+
 		public readonly string DataPath = Path.Combine(Path.GetTempPath(), "mahjong-test-" + Guid.NewGuid().ToString("N"));
 
 		/// <summary>
@@ -38,6 +46,16 @@ namespace Mahjong.Tests
 		public static string[] Screens(string output)
 		{
 			return ("\n" + output).Split("\nscene: ").Skip(1).ToArray();
+		}
+
+		/// <summary>
+		/// Stores records as if an earlier run had saved them (a later line of a key wins).
+		/// </summary>
+		public void Seed(params string[] keyValues)
+		{
+			Directory.CreateDirectory(DataPath);
+			for (int i = 0; i < keyValues.Length; i += 2)
+				File.AppendAllText(Path.Combine(DataPath, "PlayerPrefs.txt"), "s\t" + keyValues[i] + "\t" + keyValues[i + 1] + "\n");
 		}
 
 		public string Run(params string[] commands)

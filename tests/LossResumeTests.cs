@@ -96,7 +96,10 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string saved = game.Run(Game.Join(Game.WinTutorial, "scene PlayScene 1 2", "wait 3", "board", "pause"));
+				// Six stars open LAKE, and its third level is open.
+				game.Run(Game.WinTutorial);
+				game.Seed("level_0_1", "{\"isOpened\":true,\"earnedStar\":3,\"clearCount\":1,\"bestTime\":20}", "level_1_2", "{\"isOpened\":true}");
+				string saved = game.Run(Game.Join(Game.PlayLevel(1, 2), "wait 3", "board", "pause"));
 				string resumed = game.Run("tap OnClickStart", "tap OnClickClose", "show", "tap OnClickStart", "tap OnClickYes", "wait 1", "show", "board", "pause");
 				string[] s = Game.Screens(resumed);
 

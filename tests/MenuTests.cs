@@ -21,15 +21,6 @@ namespace Mahjong.Tests
 		};
 
 		/// <summary>
-		/// Stores records as if an earlier run had saved them.
-		/// </summary>
-		static void Seed(Game game, params string[] keyValues)
-		{
-			for (int i = 0; i < keyValues.Length; i += 2)
-				File.AppendAllText(Path.Combine(game.DataPath, "PlayerPrefs.txt"), "s\t" + keyValues[i] + "\t" + keyValues[i + 1] + "\n");
-		}
-
-		/// <summary>
 		/// The lines a pack's item shows in the pack list.
 		/// </summary>
 		static string Pack(string screen, string title)
@@ -172,7 +163,7 @@ namespace Mahjong.Tests
 				Assert.DoesNotContain("badge_new", screens[2]);
 
 				// A purchase record opens MOUNTAIN without its 20 stars; FIRE stays locked.
-				Seed(game, "wallet", "{\"mountain_package\":1}");
+				game.Seed("wallet", "{\"mountain_package\":1}");
 				string list = Game.Screens(game.Run("tap OnClickStart", "show"))[0];
 				Assert.Contains("completeStateText: 0% completed\n", Pack(list, "MOUNTAIN"));
 				Assert.DoesNotContain("unlock", Pack(list, "MOUNTAIN"));
@@ -188,7 +179,7 @@ namespace Mahjong.Tests
 				game.Run(Game.WinTutorial);
 
 				// The last played level 13 is on the second page, with its best time and two stars.
-				Seed(game, "pack_0", "{\"isLocked\":false,\"lastLevelIndex\":12}",
+				game.Seed("pack_0", "{\"isLocked\":false,\"lastLevelIndex\":12}",
 					"level_0_12", "{\"isOpened\":true,\"earnedStar\":2,\"clearCount\":1,\"bestTime\":75}");
 				string[] screens = Game.Screens(game.Run("tap OnClickStart", "item PackageItem 0", "show"));
 				Assert.Contains("pageCountText: 2/2", screens[0]);
@@ -196,7 +187,7 @@ namespace Mahjong.Tests
 				Assert.Contains("star2: top_star_n\n  sprite _SceneRoot/LevelScene/pager/pageRoot/page1/LevelItem/star3: top_star_d", screens[0]);
 
 				// A cleared last played level opens the one after it.
-				Seed(game, "pack_0", "{\"isLocked\":false,\"lastLevelIndex\":4}",
+				game.Seed("pack_0", "{\"isLocked\":false,\"lastLevelIndex\":4}",
 					"level_0_4", "{\"isOpened\":true,\"earnedStar\":1,\"clearCount\":1,\"bestTime\":40}",
 					"level_0_5", "{\"isOpened\":false}");
 				screens = Game.Screens(game.Run("tap OnClickStart", "item PackageItem 0", "show", "item LevelItem 5", "show"));
@@ -212,7 +203,7 @@ namespace Mahjong.Tests
 			{
 				// Before the tutorial is cleared a new version starts the tutorial again, and no notice.
 				game.RunWith("1.0", "show");
-				Assert.Contains("popups: \n", game.RunWith("1.1", "scene MainScene", "show"));
+				Assert.Contains("scene: PlayScene\npopups: \n", game.RunWith("1.1", "show"));
 
 				game.RunWith("1.1", Game.WinTutorial);
 				Assert.Contains("scene: MainScene\npopups: \n", game.RunWith("1.1", "show"));

@@ -65,9 +65,10 @@ namespace Mahjong.Tests
 			{
 				using (var player = game.Start())
 					player.Clear();
+				game.Seed("level_0_5", "{\"isOpened\":true}");
 				using (var player = game.Start())
 				{
-					player.Do("scene PlayScene 0 5", "wait 3");
+					player.Do(Game.Join(Game.PlayLevel(0, 5), "wait 3"));
 					List<string[]> all = player.Tiles();
 					float[] start = BoardAt(player.Do("board"));
 
@@ -89,7 +90,7 @@ namespace Mahjong.Tests
 					}
 					player.Do("tap OnClickAutoZoom autoZoomToggle");
 				}
-				string again = game.Run("scene PlayScene 0 5", "show");
+				string again = game.Run(Game.Join(Game.PlayLevel(0, 5), "show"));
 				Assert.Equal("off", Shown(again, "autoZoomToggle"));
 			}
 		}
@@ -99,12 +100,12 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] screens = game.Run("scene PlayScene 0 1", "wait 3", "tap OnClickPause", "show", "wait 3", "show",
+				string[] screens = game.Run(Game.Join(Game.WinTutorial, "tap OnClickNext", "wait 3", "tap OnClickPause", "show", "wait 3", "show",
 					"tap OnClickPlay", "wait 2", "show", "key escape", "show", "tap OnClickClose", "show",
 					"tap OnClickPause", "tap OnClickMusicBtn musicToggle", "tap OnClickSoundBtn soundToggle", "tap OnClickHowToPlay", "show",
 					"tap OnClickRight", "show", "tap OnClickLeft", "show", "tap OnClickClose", "tap OnClickSetting", "show", "tap OnClickClose",
 					"tap OnClickRestart", "show", "tap OnClickNo", "show", "tap OnClickRestart", "tap OnClickYes", "show",
-					"tap OnClickPause", "tap OnClickExit", "show").Split("scene: ");
+					"tap OnClickPause", "tap OnClickExit", "show")).Split("scene: ");
 
 				Assert.StartsWith("PlayScene\npopups: PausePopup\n", screens[1]);
 				Assert.Equal(Shown(screens[1], "playTime"), Shown(screens[2], "playTime"));
@@ -134,7 +135,7 @@ namespace Mahjong.Tests
 				Assert.StartsWith("LevelScene\npopups: \n", screens[13]);
 				Assert.Equal("CLASSIC", Shown(screens[13], "packageNameText"));
 
-				string next = game.Run("scene PlayScene 0 1", "wait 2", "tap OnClickPause", "show");
+				string next = game.Run(Game.Join(Game.PlayLevel(0, 1), "wait 2", "tap OnClickPause", "show"));
 				Assert.Equal("off", Shown(next, "PausePopup/musicToggle"));
 				Assert.Equal("off", Shown(next, "PausePopup/soundToggle"));
 			}
@@ -210,7 +211,7 @@ namespace Mahjong.Tests
 				// A later run at ten: HavingFun, No, then feedback by mail.
 				using (var player = game.Start())
 				{
-					player.Do("scene PlayScene 0 0", "wait 3");
+					player.Do(Game.Join(Game.PlayLevel(0, 0), "wait 3"));
 					player.Clear();
 					Assert.Contains("popups: ClearPopup > HavingFunPopup\n", player.Do("wait 2", "show"));
 					Assert.Contains("popups: ClearPopup > FeedbackPopup\n", player.Do("tap OnClickNegative", "show"));
@@ -219,7 +220,7 @@ namespace Mahjong.Tests
 				// Asked less than a day ago: no prompt.
 				using (var player = game.Start())
 				{
-					player.Do("scene PlayScene 0 0", "wait 3");
+					player.Do(Game.Join(Game.PlayLevel(0, 0), "wait 3"));
 					player.Clear();
 					Assert.Equal("ClearPopup", Popups(player.Do("wait 2", "show")));
 				}
@@ -227,14 +228,15 @@ namespace Mahjong.Tests
 				Prefs(game, text => text.Replace("\"rateDate\":\"" + DateTime.Now.ToString("yyyy/MM/dd"), "\"rateDate\":\"2000/01/01") + Cleared(1, 0));
 				using (var player = game.Start())
 				{
-					player.Do("scene PlayScene 0 0", "wait 3");
+					player.Do(Game.Join(Game.PlayLevel(0, 0), "wait 3"));
 					player.Clear();
 					Assert.Equal("ClearPopup", Popups(player.Do("wait 2", "show")));
 				}
-				Prefs(game, text => text + Cleared(1, 1, 2, 3) + Cleared(2, 0, 1, 2, 3) + Cleared(3, 0, 1, 2, 3) + Cleared(4, 0, 1, 2, 3) + Cleared(5, 0, 1) + Cleared(6, 0));
+				Prefs(game, text => text + Cleared(1, 1, 2, 3) + Cleared(2, 0, 1, 2, 3) + Cleared(3, 0, 1, 2, 3) + Cleared(4, 0, 1, 2, 3) + Cleared(5, 0, 1) + Cleared(6, 0)
+					+ "s\tlevel_5_2\t{\"isOpened\":true}\n");
 				using (var player = game.Start())
 				{
-					player.Do("scene PlayScene 5 2", "wait 3");
+					player.Do(Game.Join(Game.PlayLevel(5, 2), "wait 3"));
 					player.Clear();
 					Assert.Contains("popups: ClearPopup > HavingFunPopup\n", player.Do("wait 2", "show"));
 					Assert.Contains("popups: ClearPopup > RatePopup\n", player.Do("tap OnClickPositive", "show"));
@@ -244,7 +246,7 @@ namespace Mahjong.Tests
 				Prefs(game, text => text.Replace("\"rateDate\":\"" + DateTime.Now.ToString("yyyy/MM/dd"), "\"rateDate\":\"2000/01/01"));
 				using (var player = game.Start())
 				{
-					player.Do("scene PlayScene 5 2", "wait 3");
+					player.Do(Game.Join(Game.PlayLevel(5, 2), "wait 3"));
 					player.Clear();
 					Assert.Equal("ClearPopup", Popups(player.Do("wait 2", "show")));
 				}
@@ -258,11 +260,11 @@ namespace Mahjong.Tests
 			{
 				using (var player = game.Start())
 					player.Clear();
-				Prefs(game, text => text + Cleared(0, 1, 2, 3, 4, 5) + Cleared(1, 0, 1, 2));
+				Prefs(game, text => text + Cleared(0, 1, 2, 3, 4, 5) + Cleared(1, 0, 1, 2) + "s\tlevel_1_3\t{\"isOpened\":true}\n");
 				using (var player = game.Start())
 				{
 					// The last of LAKE is the tenth clear: the pack's popup wins.
-					player.Do("scene PlayScene 1 3", "wait 3");
+					player.Do(Game.Join(Game.PlayLevel(1, 3), "wait 3"));
 					player.Clear();
 					Assert.Contains("popups: ClearPopup > PackageClearPopup\n", player.Do("wait 2", "show"));
 					string clear = player.Do("tap OnClickClose", "show");

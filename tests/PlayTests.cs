@@ -222,7 +222,9 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] s = Game.Screens(game.Run("scene PlayScene 0 5", "wait 2", "show", "wait 30", "show", "wait 40", "show"));
+				game.Run(Game.WinTutorial);
+				game.Seed("level_0_5", "{\"isOpened\":true}");
+				string[] s = Game.Screens(game.Run(Game.Join(Game.PlayLevel(0, 5), "wait 2", "show", "wait 30", "show", "wait 40", "show")));
 
 				Assert.Contains("missionText: No Items\\n& In 00:36", s[0]);
 				Assert.Contains("missionText: No Items\\n& In 00:36", s[1]);

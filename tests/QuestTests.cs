@@ -93,7 +93,7 @@ namespace Mahjong.Tests
 				Assert.Contains("CoinUI/txtCoin: 20", LastScreen(output));
 
 				// The tenth in a game pays both ten-in-a-game quests.
-				output = game.Run(Game.Join("scene PlayScene 0 1", "wait 3",
+				output = game.Run(Game.Join(Game.PlayLevel(0, 1), "wait 3",
 					Repeat(10, "tap OnClickHint", "tap OnClickShuffle", "wait 1"), CompletedTab));
 				Assert.Equal(2, Paid(output));
 				Assert.Contains(TenHints, LastScreen(output));
@@ -111,7 +111,7 @@ namespace Mahjong.Tests
 
 				// Next start: the hint quest is still done and seen, a new hint pays nothing, rating pays once.
 				string output = game.Run(Game.Join("tap OnClickRate", "tap OnClickRate",
-					"scene PlayScene 0 1", "wait 3", "tap OnClickHint", CompletedTab));
+					Game.PlayLevel(0, 1), "wait 3", "tap OnClickHint", CompletedTab));
 				string screen = LastScreen(output);
 				Assert.Equal(1, Paid(output));
 				Assert.Contains(FirstHint, screen);
@@ -139,7 +139,7 @@ namespace Mahjong.Tests
 				Assert.Contains(Idle, output);
 				Assert.Contains("descText: ???", output);
 
-				output = game.Run(Game.Join("scene PlayScene 0 1", "wait 61", "wait 61", CompletedTab));
+				output = game.Run(Game.Join(Game.PlayLevel(0, 1), "wait 61", "wait 61", CompletedTab));
 				Assert.Equal(1, Paid(output));
 				Assert.Contains(Idle, LastScreen(output));
 				Assert.Contains("descText: No input over a minute in a game.", LastScreen(output));

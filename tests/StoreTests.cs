@@ -75,8 +75,7 @@ namespace Mahjong.Tests
 				game.Run(Game.WinTutorial);
 				string output = game.Run("popup PushAlarmPopup 700coins", "show", "tap OnClickGet",
 					"popup CoinSystemNoticePopup 50", "show", "tap OnClickClose", "show",
-					"popup DailyAlarmPopup", "tap OnClickOK", "popup DailyAlarmPopup", "key escape",
-					"popup TipPopup", "show", "tap OnClickOK", "popup UpdatePopup", "tap OnClickOK");
+					"popup DailyAlarmPopup", "tap OnClickOK", "popup DailyAlarmPopup", "key escape");
 				string[] screens = Game.Screens(output);
 
 				// The push message's shop item is credited on entry and the message is used.
@@ -89,9 +88,6 @@ namespace Mahjong.Tests
 				Assert.Contains("MainScene/CoinUI/txtCoin: 700", screens[1]);
 				Assert.Contains("MainScene/CoinUI/txtCoin: 750", screens[2]);
 				Assert.Contains("[host] DailyAlarmPopup closed: True\n[host] DailyAlarmPopup closed: False", output);
-				Assert.Contains("TipPopup/beforeBuying: tip_before_buying", screens[3]);
-				Assert.Contains("[host] TipPopup closed: null", output);
-				Assert.Contains("[host] UpdatePopup closed: null", output);
 
 				// Both rewards are kept for the next start.
 				Assert.Contains("MainScene/CoinUI/txtCoin: 750", game.Run("show"));
