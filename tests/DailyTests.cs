@@ -2,14 +2,15 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Mahjong.Tests
 {
 	/// <summary>
 	/// Job 17 (daily puzzles). DailyScene is opened by name; its pages are this year's months, one
-	/// puzzle a day up to the 30th, and a day's faces are dealt at random, so the board is played by
-	/// reading `board` between taps.
+	/// puzzle a day up to the 30th, and a day's faces are dealt at random (January 1st's are preset),
+	/// so the board is played by reading `board` between taps.
 	/// </summary>
 	public class DailyTests
 	{
@@ -118,6 +119,38 @@ namespace Mahjong.Tests
 				string played = player.Do("tap OnClickPlay", "show");
 				Assert.Contains("[ads] rewarded video 'videoReward' watched to the end", played);
 				Assert.Contains("PlayScene/matchablePair: " + MonthName(past.Month) + "-" + past.Day, played);
+			}
+		}
+
+		/// <summary>
+		/// January 1st's board has preset faces: once its tiles have landed, matching the lower row's
+		/// ends and then its middle leaves no free pair.
+		/// </summary>
+		static readonly string[] DeadEnd = { "wait 1", "tile 0 2 0", "tile 6 2 0", "tile 2 2 0", "tile 4 2 0", "wait 2", "show" };
+
+		[Fact]
+		public void JanuaryFirstDeadEndShowsDailyFailPopupWithTheBestTimeOnceWonAndCloseReturns()
+		{
+			using (var game = new Game())
+			using (var player = game.Start())
+			{
+				player.Do(Game.Join("scene DailyScene", Enumerable.Repeat("tap OnClickLeft", Today.Month - 1),
+					Today.Month == 1 && Today.Day == 1 ? "show" : "item DayItem 0", "tap OnClickPlay"));
+				string lost = player.Do(DeadEnd);
+				Assert.Contains("popups: DailyFailPopup", lost);
+				Assert.Matches(@"DailyFailPopup/clearTimeText: 00:\d\d", lost);
+				Assert.Contains("DailyFailPopup/bestTimeText: --", lost);
+
+				string back = player.Do("tap OnClickClose", "show");
+				Assert.Contains("scene: DailyScene", back);
+				Assert.Contains("DailyScene/monthName: " + MonthName(1), back);
+
+				player.Do("tap OnClickPlay");
+				player.Win();
+				string best = Regex.Match(player.Do("show"), @"DailyClearPopup/bestTimeText: (00:\d\d)").Groups[1].Value;
+				Assert.NotEmpty(best);
+				player.Do("tap OnClickClose", "tap OnClickPlay");
+				Assert.Contains("DailyFailPopup/bestTimeText: " + best, player.Do(DeadEnd));
 			}
 		}
 
