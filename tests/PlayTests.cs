@@ -190,26 +190,38 @@ namespace Mahjong.Tests
 		}
 
 		[Fact]
-		public void ShuffleDealsTheRemainingFacesInAClearableOrderAndLeavesOneStar()
+		public void ShuffleDealsTheRemainingFacesInAClearableOrderRecountsThePairsAndLeavesOneStar()
 		{
 			using (var game = new Game())
 			{
-				string[] s = Game.Screens(game.Run(Game.Join(Game.WinTutorial, ReplayFirstLevel, "tile 1 0 1", "tile 11 0 1", "wait 1.5",
-					"tap OnClickShuffle", "wait 3", "show", "board")));
-				Dictionary<string, string> board = Board(s[0]);
+				// CLASSIC-10 deals its 14 faces at random on three layers.
+				game.Run(Game.WinTutorial);
+				game.Seed("level_0_9", "{\"isOpened\":true}");
+				using (var player = game.Start())
+				{
+					player.Do(Game.Join(Game.PlayLevel(0, 9), "wait 3"));
+					player.Clear(12, "wait 1.5");
+					string[] s = Game.Screens(player.Do(Game.Join("show", "board",
+						Enumerable.Repeat(new[] { "tap OnClickShuffle", "wait 3", "show", "board" }, 3).SelectMany(c => c))));
+					Dictionary<string, string> first = Board(s[0]);
 
-				Assert.StartsWith("5 MATCHED", board["1 0 1"]);
-				Assert.StartsWith("5 MATCHED", board["11 0 1"]);
-				Assert.Equal(new[] { 12, 12, 21, 21, 35, 37, 39, 41 }, Faces(board, false));
-				List<Tile> tiles = Tiles(board);
-				Assert.True(Clearable(tiles), s[0]);
+					Assert.Contains(s.Skip(1), screen => Board(screen).Any(t => first[t.Key].Split(' ')[0] != t.Value.Split(' ')[0]));
+					foreach (string screen in s)
+					{
+						Dictionary<string, string> board = Board(screen);
+						List<Tile> tiles = Tiles(board);
+						Assert.Equal(Faces(first, false), Faces(board, false));
+						Assert.Equal(first.Where(t => t.Value.Contains("MATCHED")), board.Where(t => t.Value.Contains("MATCHED")));
+						Assert.True(Clearable(tiles), screen);
 
-				// The pairs are recounted: each free tile adds half the free tiles it matches; the sum is halved.
-				List<Tile> free = tiles.Where(t => t.State != Tile.TileState.MATCHED && TileUtil.IsTileMatchable(tiles, t)).ToList();
-				int pairs = free.Sum(t => free.Count(o => o == t || TileUtil.IsTwoTileMatchable(t, o)) / 2) / 2;
-				Assert.Contains("remainCount: " + pairs + "\n", s[0]);
-				Assert.Contains("star2: top_star_d", s[0]);
-				Assert.Contains("missionText: Complete", s[0]);
+						// The pairs are recounted: each free tile adds half the free tiles it matches; the sum is halved.
+						List<Tile> free = tiles.Where(t => t.State != Tile.TileState.MATCHED && TileUtil.IsTileMatchable(tiles, t)).ToList();
+						int pairs = free.Sum(t => free.Count(o => o == t || TileUtil.IsTwoTileMatchable(t, o)) / 2) / 2;
+						Assert.Contains("remainCount: " + pairs + "\n", screen);
+					}
+					Assert.Contains("star2: top_star_d", s[3]);
+					Assert.Contains("missionText: Complete", s[3]);
+				}
 			}
 		}
 		#endregion
