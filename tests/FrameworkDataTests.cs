@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -179,10 +178,9 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				Directory.CreateDirectory(game.DataPath);
-				string record = "s\tlevel_{0}_0\t{{\"isOpened\":true,\"earnedStar\":{1},\"clearCount\":1,\"bestTime\":20,\"key\":\"level_{0}_0\"}}\n";
-				File.WriteAllText(Path.Combine(game.DataPath, "PlayerPrefs.txt"), "s\tgame\t{\"isTutorialClear\":true,\"lastUpdateVersion\":\"1.0\",\"key\":\"game\"}\n"
-					+ string.Format(record, 0, 3) + string.Format(record, 1, 2) + string.Format(record, 2, 1));
+				string record = "{{\"isOpened\":true,\"earnedStar\":{0},\"clearCount\":1,\"bestTime\":20}}";
+				game.Seed("game", "{\"isTutorialClear\":true,\"lastUpdateVersion\":\"1.0\"}",
+					"level_0_0", string.Format(record, 3), "level_1_0", string.Format(record, 2), "level_2_0", string.Format(record, 1));
 				string screen = game.Run("tap OnClickStart", "show");
 				Assert.Contains("PackageScene/totalStarCount: 6\n", screen);
 				Func<string, string> pack = name => screen.Split("/title: ").First(p => p.StartsWith(name + "\n"));

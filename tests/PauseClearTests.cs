@@ -232,8 +232,8 @@ namespace Mahjong.Tests
 					player.Clear();
 					Assert.Equal("ClearPopup", Popups(player.Do("wait 2", "show")));
 				}
-				Prefs(game, text => text + Cleared(1, 1, 2, 3) + Cleared(2, 0, 1, 2, 3) + Cleared(3, 0, 1, 2, 3) + Cleared(4, 0, 1, 2, 3) + Cleared(5, 0, 1) + Cleared(6, 0)
-					+ "s\tlevel_5_2\t{\"isOpened\":true}\n");
+				Prefs(game, text => text + Cleared(1, 1, 2, 3) + Cleared(2, 0, 1, 2, 3) + Cleared(3, 0, 1, 2, 3) + Cleared(4, 0, 1, 2, 3) + Cleared(5, 0, 1) + Cleared(6, 0));
+				game.Seed("level_5_2", "{\"isOpened\":true}");
 				using (var player = game.Start())
 				{
 					player.Do(Game.Join(Game.PlayLevel(5, 2), "wait 3"));
@@ -260,7 +260,8 @@ namespace Mahjong.Tests
 			{
 				using (var player = game.Start())
 					player.Clear();
-				Prefs(game, text => text + Cleared(0, 1, 2, 3, 4, 5) + Cleared(1, 0, 1, 2) + "s\tlevel_1_3\t{\"isOpened\":true}\n");
+				Prefs(game, text => text + Cleared(0, 1, 2, 3, 4, 5) + Cleared(1, 0, 1, 2));
+				game.Seed("level_1_3", "{\"isOpened\":true}");
 				using (var player = game.Start())
 				{
 					// The last of LAKE is the tenth clear: the pack's popup wins.

@@ -101,8 +101,8 @@ namespace Mahjong.Tests
 			{
 				game.Run(Game.WinTutorial);
 				// Bundle 2 bought, all of bundle 1's packs bought one by one, two of bundle 3's three.
-				File.AppendAllText(Path.Combine(game.DataPath, "PlayerPrefs.txt"), "s\twallet\t{\"harmonybalancelifecoin_bundle2\":1,"
-					+ "\"lake_package\":1,\"mountain_package\":1,\"fire_package\":1,\"forest_package\":1,\"rain_package\":1}\n");
+				game.Seed("wallet", "{\"harmonybalancelifecoin_bundle2\":1,"
+					+ "\"lake_package\":1,\"mountain_package\":1,\"fire_package\":1,\"forest_package\":1,\"rain_package\":1}");
 				string[] screens = Game.Screens(game.Run("tap OnClickShop", "show", "tap OnClickClose", "tap OnClickShop", "show"));
 
 				Assert.Equal("3", Bundles(screens[0]));
