@@ -178,6 +178,9 @@ public static class Assets
 			Child(go, "coinTap").name = "Coin";
 			Child(go, "Bundle").GetComponent<tk2dUIToggleButton>().IsOn = false;
 			Child(go, "Coin").GetComponent<tk2dUIToggleButton>().IsOn = false;
+			// The sale countdown row moves and hides as one.
+			Child(go, "weekendSaleTimeTitle").transform.SetParent(Child(go, "weekendSaleTimeRoot").transform, false);
+			Child(go, "weekendSaleTime").transform.SetParent(Child(go, "weekendSaleTimeRoot").transform, false);
 			break;
 		case "CoinGetAnim":
 			go.AddComponent<tk2dSprite>().SetSprite("coin_get");

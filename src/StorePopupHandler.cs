@@ -137,6 +137,8 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         // The popup opens already expanded: the remaining coin offers are added and swipe
         // scrolling is turned on.
         OnClickMoreOffer();
+
+        StartCoroutine(CoUpdateSaleTime());
     }
 
     private void ClearItemsAndReset()
