@@ -131,7 +131,8 @@ namespace Mahjong.Tests
 				// Unpaid: nothing is granted and the screen unlocks, so Back closes the store.
 				Assert.Contains("[billing] buy '200coins' (consumable): not paid", output);
 				// On a weekend the first bundle is sold as its sale product.
-				Assert.Matches(@"\[billing\] buy '(lakemountainfirecoin_bundle1|weekendbundle)': not paid", output);
+				bool weekend = DateTime.Now.DayOfWeek == DayOfWeek.Saturday || DateTime.Now.DayOfWeek == DayOfWeek.Sunday;
+				Assert.Contains("[billing] buy '" + (weekend ? "weekendbundle" : "lakemountainfirecoin_bundle1") + "': not paid", output);
 				Assert.Equal("popups: ", Popups(screens[2]));
 				Assert.Equal("popups: ", Popups(screens[3]));
 				Assert.Contains("CoinUI/txtCoin: 0", screens[3]);
