@@ -289,7 +289,14 @@ public class BundleStoreItem : BMRecycler
 	/// </summary>
 	private void CoinAnimation(Action callback = null, int count = 3)
 	{
-		// This needs the current popup to be the store popup; the lookup is not null-checked.
+		// Without the store popup there is no coin flight, so the callback runs at once.
+		if (Scene.CurrentPopup() == null || Scene.CurrentPopup().GetComponent<StorePopupHandler>() == null) {
+			if (callback != null) {
+				callback();
+			}
+			return;
+		}
+
 		Scene.CurrentPopup().GetComponent<StorePopupHandler>().SetCoinUI(true, false);
 
      	Transform fromCoin = subItem.transform;

@@ -115,7 +115,6 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
       bool newRecord = false;
 
       // NOTE. 베스트 갱신
-      this.SwitchNextButton(this.currentLevel);
       this.bestBadge.gameObject.SetActive(false);
 
       // A stored best of 0 means no best yet, so any clear time beats it.
@@ -148,6 +147,7 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
       // NOTE. 클리어 정보
       levelData.record.clearCount++;
       levelData.record.SaveContext();
+      this.SwitchNextButton(this.currentLevel);
 
       this.PlayClearEffect(this.currentLevel.BrightStarCount, newRecord);
     }

@@ -187,10 +187,9 @@ public class CoinUIControl : MonoBehaviour
 
 	public tk2dTextMesh txtCoin;
 	/// <summary>
-	/// Shared by all instances, so these paths keep at most one instance's handler subscribed to
-	/// the Wallet at a time.
+	/// Whether this instance's handler is subscribed to the Wallet.
 	/// </summary>
-	static bool regist = false;
+	bool regist = false;
 
 	public bool IsAutoUpdate { get; set; }
 
@@ -250,6 +249,11 @@ public class CoinUIControl : MonoBehaviour
 	void Update()
 	{
 
+	}
+
+	void OnDestroy()
+	{
+		SetItemChangeAction(false);
 	}
 
 	public void OnClickShop()

@@ -113,9 +113,10 @@ public class DayItem : BMRecycler
         Debugger.Assert(this.pack != null, "DayItem.SetClearState - pack is null");
 
         // Future days are disabled, and so are days beyond the pack's level count, such as a 31st
-        // when the pack holds 30 levels, so level stays unassigned for them.
+        // when the pack holds 30 levels, so they hold no level.
         if(this.index >= pack.levels.Length || state == DayState.FUTURE)
         {
+            this.level = null;
             SetDisable(_day.Day);
         }
         else

@@ -19,10 +19,11 @@ public class MahjongAlarm
 		// Nothing is scheduled while notifications are switched off in the settings.
 		if(!DataContainer<Data.Root>.Data.gameData.record.setting.isNotificationOn) { return; }
 		
-		// An empty stored date means no alarm is known, so one is registered.
+		// An empty stored date means no alarm is known, so one is registered; so does a stored
+		// date that no longer parses.
 		string fireDateStr = PlayerPrefs.GetString("ALARM_FIRE_DATE", string.Empty);
 		DateTime fireDate;
-		bool needRegister = false;
+		bool needRegister = true;
 		if(fireDateStr == string.Empty) {
 			needRegister = true;
 		}

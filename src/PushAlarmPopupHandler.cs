@@ -48,8 +48,8 @@ public class PushAlarmPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
 		// "event".
 		foreach(var p in info.rewards) {
 			Wallet.Gain(p.itemId, p.count, "event");
-			ControlCenter.UseMessage(msg);
 		}
+		ControlCenter.UseMessage(msg);
 		// The wallet is saved once after all rewards are added.
 		Wallet.Save();
 

@@ -518,11 +518,11 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
         switch (this.currentTapName)
         {
-            case "package":
+            case "bundle":
                 itemSize = (storeItems.Count > 0) ? storeItems[0].GetBGSize().y : 0;
                 itemCount = storeItems.Count;
                 break;
-            case "bundle":
+            case "package":
                 itemSize = (bundleStoreItems.Count > 0) ? bundleStoreItems[0].GetBGSize().y : 0;
                 itemCount = bundleStoreItems.Count;
                 break;
@@ -541,11 +541,12 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 			return;
 		}
 
-		// Grants 10 coins and logs the same 10 for the economy event, so keep both numbers in
-		// step.
+		// A video watched to its end grants 10 coins and logs the same 10 for the economy event, so
+		// keep both numbers in step.
 		Context.AdManager.ShowVideo("videoReward", (success) =>
         {
             Context.AdManager.SkipInterstitial(30f);
+            if (!success) return;
             Wallet.Gain("coin", 10);
             Wallet.Save();
 

@@ -92,10 +92,11 @@ namespace Mahjong.Tests
 				Assert.Equal(2, Paid(output));
 				Assert.Contains("CoinUI/txtCoin: 20", LastScreen(output));
 
-				// The tenth in a game pays both ten-in-a-game quests.
+				// The tenth in a game pays both ten-in-a-game quests, and the board's counter shows it.
 				output = game.Run(Game.Join(Game.PlayLevel(0, 1), "wait 3",
-					Repeat(10, "tap OnClickHint", "tap OnClickShuffle", "wait 1"), CompletedTab));
+					Repeat(10, "tap OnClickHint", "tap OnClickShuffle", "wait 1"), "show", CompletedTab));
 				Assert.Equal(2, Paid(output));
+				Assert.Contains("PlayOverlay/topUIRoot/CoinUI/txtCoin: 40", Game.Screens(output)[^2]);
 				Assert.Contains(TenHints, LastScreen(output));
 				Assert.Contains(TenShuffles, LastScreen(output));
 				Assert.Contains("CoinUI/txtCoin: 40", LastScreen(output));
