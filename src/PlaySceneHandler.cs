@@ -284,7 +284,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
                 mahjong.SaveCurrentGame(); // 현재 진행하던 게임을 저장한다.
             }
         }
-        else
+        else if (!Scene.IsPopupOpen("PausePopup"))
         {
             ResumeGame();
         }

@@ -100,7 +100,7 @@ namespace Mahjong.Tests
 		{
 			using (var game = new Game())
 			{
-				string[] screens = game.Run(Game.Join(Game.WinTutorial, "tap OnClickNext", "wait 3", "tap OnClickPause", "show", "wait 3", "show",
+				string[] screens = game.Run(Game.Join(Game.WinTutorial, "tap OnClickNext", "wait 3", "tap OnClickPause", "show", "pause", "resume", "wait 3", "show",
 					"tap OnClickPlay", "wait 2", "show", "key escape", "show", "tap OnClickClose", "show",
 					"tap OnClickPause", "tap OnClickMusicBtn musicToggle", "tap OnClickSoundBtn soundToggle", "tap OnClickHowToPlay", "show",
 					"tap OnClickRight", "show", "tap OnClickLeft", "show", "tap OnClickClose", "tap OnClickSetting", "show", "tap OnClickClose",
