@@ -224,6 +224,9 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         if (!BMSoundHelper.IsPlaying("bgm_play"))
             BMSoundHelper.PlayBGM("bgm_play");
 
+        mahjong.PlayTime = playTime;
+        OnTimeChanged(playTime);
+
         SetMissionText();
         if (needAnim)
         {

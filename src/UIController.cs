@@ -454,11 +454,11 @@ public class UIController : MonoBehaviour, IMahjongInterface
     private IEnumerator CoTimer()
     {
         noInputSeconds = 0;
-        // Play time saved from an earlier session is added once, then set to zero and saved again,
-        // so a timer restart does not add it a second time.
+        // Play time saved from an earlier session is taken once, then set to zero and saved again,
+        // so a timer restart does not take it a second time.
         if (DataContainer<Root>.Data.gameData.record.savedPlayTime != 0)
         {
-            mahjong.PlayTime += DataContainer<Root>.Data.gameData.record.savedPlayTime;
+            mahjong.PlayTime = DataContainer<Root>.Data.gameData.record.savedPlayTime;
             if (onTimeChanged != null)
             {
                 onTimeChanged(mahjong.PlayTime);

@@ -78,16 +78,18 @@ namespace Mahjong.Tests
 				string left = game.Run(Game.Join(Game.WinTutorial, NextLevel, "tile 0 2 0", "tile 6 2 0", "wait 27", "show", "pause"));
 				Assert.Contains("playTime: 00:30", left);
 				Assert.Contains("star3: top_star_d", left);
-				string[] s = Game.Screens(game.Run("tap OnClickStart", "show", "tap OnClickYes", "wait 3", "show", "board"));
+				string[] s = Game.Screens(game.Run("tap OnClickStart", "show", "tap OnClickYes", "show", "wait 3", "show", "board"));
 
 				Assert.Contains("popups: BoardContinuePopup", s[0]);
-				Assert.StartsWith("PlayScene", s[1]);
-				Assert.Contains("matchablePair: CLASSIC-2", s[1]);
-				Assert.Contains("star2: top_star_n", s[1]);
-				Assert.Contains("star3: top_star_d", s[1]);
-				Assert.Matches(@"playTime: 00:3[1-4]", s[1]);
-				Assert.Contains("missionText: No Items\n", s[1]);
-				Assert.Equal(new[] { "tile 0 0 0 face 10", "tile 2 0 0 face 10", "tile 4 0 0 face 19", "tile 6 0 0 face 19", "tile 2 2 0 face 10", "tile 4 2 0 face 10" }, Faces(s[1]));
+				// The saved time shows as soon as the board is back, before its clock runs.
+				Assert.Contains("playTime: 00:30\n", s[1]);
+				Assert.StartsWith("PlayScene", s[2]);
+				Assert.Contains("matchablePair: CLASSIC-2", s[2]);
+				Assert.Contains("star2: top_star_n", s[2]);
+				Assert.Contains("star3: top_star_d", s[2]);
+				Assert.Matches(@"playTime: 00:3[1-4]", s[2]);
+				Assert.Contains("missionText: No Items\n", s[2]);
+				Assert.Equal(new[] { "tile 0 0 0 face 10", "tile 2 0 0 face 10", "tile 4 0 0 face 19", "tile 6 0 0 face 19", "tile 2 2 0 face 10", "tile 4 2 0 face 10" }, Faces(s[2]));
 			}
 		}
 
