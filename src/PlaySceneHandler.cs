@@ -676,9 +676,13 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
                     }
                     else if (popupResult == "ShowAd")
                     {
-                        // If no video is available the popup has already closed and nothing else
-                        // happens, so the board stays lost with no fail popup.
-                        if (!AdManager.IsPossibleToShowVideo()) return;
+                        // If no video is available the player gets the fail popup, as on a give-up.
+                        if (!AdManager.IsPossibleToShowVideo())
+                        {
+                            DWATTHelper.endStageEvent(false);
+                            Scene.ShowPopup("FailPopup", parms, OnCloseFailPopup);
+                            return;
+                        }
 
                         AdManager.ShowVideo("videoReward", (success) =>
                             {
