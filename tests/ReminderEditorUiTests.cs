@@ -171,7 +171,7 @@ namespace Mahjong.Tests
 			cam.ChangeZoomFactorWithWorld(new Vector2(10f, 20f));
 			Assert.Equal(8f, cam.ZoomFactor);
 			cam.FitOrthgraphicSizeToWorld(new Vector2(10f, 20f));
-			Assert.Equal(20f, cam.CameraSettings.orthographicSize);
+			Assert.Equal(10f, cam.CameraSettings.orthographicSize);
 
 			var board = new GameObject("board");
 			bool done = false;

@@ -41,9 +41,8 @@ namespace Alpha.CameraExtention
 			tk2dCamera activeCam = (tk2dCam.InheritConfig == null) ? tk2dCam : tk2dCam.InheritConfig;
 			if (worldSize.x > worldSize.y) {
 			} else {
-				// Here the full world height is written into the settings, not half of it as in
-				// the plain Camera overload.
-				activeCam.SettingsRoot.CameraSettings.orthographicSize = worldSize.y;
+				// As in the plain Camera overload, the size is half the world height.
+				activeCam.SettingsRoot.CameraSettings.orthographicSize = worldSize.y * 0.5f;
 			}
 		}
 		
