@@ -183,7 +183,7 @@ public class TileUI : BMRecycler
         isHintOn = true;
         StopSelectAnim();
         SetMaskState(true, HINT_START_COLOR);
-        StartCoroutine(CoHintAnim());
+        StartCoroutine("CoHintAnim");
     }
     IEnumerator CoHintAnim()
     {
@@ -200,6 +200,9 @@ public class TileUI : BMRecycler
     public void StopHintAnim()
     {
         isHintOn = false;
+        // The hint coroutine and its mask fade end here, so neither tints the mask later.
+        StopCoroutine("CoHintAnim");
+        HOTween.Complete(mask);
         SetMaskState(false, Color.white);
         hintEffect.gameObject.SetActive(false);
         hintFlare.gameObject.SetActive(false);
