@@ -107,12 +107,11 @@ struct TouchInfo
         if (touches.Length == 1)
         {
             // When a single-finger drag starts, including right after a pinch, the board position
-            // is saved and the touch origin is rebased, so the board does not jump.
+            // less the finger's offset so far is saved, so the board does not jump.
             if (!singleFinger)
             {
-                singleFingerOffset = board.localPosition;
+                singleFingerOffset = (Vector2)board.localPosition - touches[0].Offset;
                 singleFinger = true;
-                touches[0].ResetWorldPosToCurrent();
             }
 
             if (touches[0].touch.phase == TouchPhase.Moved)
