@@ -63,7 +63,13 @@ namespace Alpha
 			uiItem.OnDown -= ButtonDown;
 			uiItem.OnUp -= ButtonUp;
 			
-			// Restore the up colors so a button disabled while held down does not stay tinted.
+			// Kill a running press or release tween and restore the up colors, so a button
+			// disabled while held down does not stay tinted.
+			if (seq != null && !seq.destroyed)
+			{
+				seq.Kill();
+				seq = null;
+			}
 			ResetColor();
 		}
 		
