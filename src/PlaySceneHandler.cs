@@ -224,6 +224,9 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         if (!BMSoundHelper.IsPlaying("bgm_play"))
             BMSoundHelper.PlayBGM("bgm_play");
 
+        mahjong.PlayTime = playTime;
+        OnTimeChanged(playTime);
+
         SetMissionText();
         if (needAnim)
         {
@@ -284,7 +287,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
                 mahjong.SaveCurrentGame(); // 현재 진행하던 게임을 저장한다.
             }
         }
-        else
+        else if (!Scene.IsPopupOpen("PausePopup"))
         {
             ResumeGame();
         }
@@ -673,9 +676,13 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
                     }
                     else if (popupResult == "ShowAd")
                     {
-                        // If no video is available the popup has already closed and nothing else
-                        // happens, so the board stays lost with no fail popup.
-                        if (!AdManager.IsPossibleToShowVideo()) return;
+                        // If no video is available the player gets the fail popup, as on a give-up.
+                        if (!AdManager.IsPossibleToShowVideo())
+                        {
+                            DWATTHelper.endStageEvent(false);
+                            Scene.ShowPopup("FailPopup", parms, OnCloseFailPopup);
+                            return;
+                        }
 
                         AdManager.ShowVideo("videoReward", (success) =>
                             {
