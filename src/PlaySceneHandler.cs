@@ -287,7 +287,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
                 mahjong.SaveCurrentGame(); // 현재 진행하던 게임을 저장한다.
             }
         }
-        else if (!Scene.IsPopupOpen("PausePopup"))
+        else if (!Scene.IsPopupOpen("PausePopup") && !Scene.IsPopupOpen("StorePopup"))
         {
             ResumeGame();
         }
