@@ -269,15 +269,15 @@ public class Mahjong : ITileListener {
         if( count == 2) {
           o2 = topTiles[choicedIDs[1]];
         } else {
-          // With a single covering tile, its partner is any other free tile; this needs at least
-          // two free tiles or o2 stays null.
-          o2 = matchableTiles.Find(t => t != o1);
+          // With a single covering tile, its partner is any other free tile; when it is the only
+          // free tile, any other tile left, so the deal stays in pairs.
+          o2 = matchableTiles.Find(t => t != o1) ?? origins.Find(t => t != o1 && t.State != Tile.TileState.MATCHED);
         }
       } else {
         choicedIDs = Enumerable.Range(0, matchableTiles.Count).OrderBy(x => rnd.Next()).Take(2).ToList();
 
         o1 = matchableTiles[choicedIDs[0]];
-        o2 = matchableTiles[choicedIDs[1]];
+        o2 = choicedIDs.Count > 1 ? matchableTiles[choicedIDs[1]] : origins.Find(t => t != o1 && t.State != Tile.TileState.MATCHED);
       }
 
       Debugger.Assert(o1 != o2);
@@ -303,6 +303,9 @@ public class Mahjong : ITileListener {
 
     int imgIndex = -1;
     int imgIndex2 = -1;
+
+    // The board's own tiles of each dealt pair, which the second pass swaps images between.
+    Dictionary<Tile, Tile> boardPairs = new Dictionary<Tile, Tile>();
 
     foreach(KeyValuePair<Tile, Tile> t in tiles) {
       Tile tile1 = t.Key;
@@ -341,6 +344,7 @@ public class Mahjong : ITileListener {
 
       Tile revTile2 = Tiles.Find(k => k.Ground == tile2.Ground && k.LayerIndex == tile2.LayerIndex);
       revTile2.Shuffle(imgIndex2);
+      boardPairs.Add(revTile1, revTile2);
     }
 
     // Second pass swaps images between pairs where a tile sits on a matching tile, since that pair
@@ -349,21 +353,25 @@ public class Mahjong : ITileListener {
     {
       if ( TileUtil.HasSameUpperTile( Tiles, Tiles[i] ))
       {
-        var pair = TileUtil.FindTilePair( tiles, Tiles[i] );
+        var pair = TileUtil.FindTilePair( boardPairs, Tiles[i] );
         var targetTile = Tiles.Find( x=> !TileUtil.IsTwoTileMatchable( Tiles[i], x ));
-        var targetPair = TileUtil.FindTilePair( tiles, targetTile );
+        var targetPair = TileUtil.FindTilePair( boardPairs, targetTile );
 
-        // Skips the swap when the target tile is not found among the simulated pairs.
-        if ( targetPair.Key == null || targetPair.Value == null )
+        // Skips the swap when the tile or the target tile is not among the dealt pairs, as a
+        // matched tile is not.
+        if ( pair.Key == null || targetPair.Key == null || targetPair.Value == null )
         {
           continue;
         }
 
+        int keyImage = pair.Key.ImageIndex;
+        int valueImage = pair.Value.ImageIndex;
+
         pair.Key.Shuffle( targetPair.Key.ImageIndex );
         pair.Value.Shuffle( targetPair.Value.ImageIndex );
 
-        targetPair.Key.Shuffle( pair.Key.ImageIndex );
-        targetPair.Value.Shuffle( pair.Value.ImageIndex );
+        targetPair.Key.Shuffle( keyImage );
+        targetPair.Value.Shuffle( valueImage );
       }
     }
 
