@@ -225,11 +225,13 @@ public class Level
 	/// </summary>
 	public void UseBrightStar (bool fromItem = false)
 	{
+		if (fromItem)
+			hasItemUsed = true;
+
 		if (brightStarCount <= 1)
 			return;
 
 		if (fromItem) {
-			hasItemUsed = true;
 			brightStarCount = 1;
 		} else {
 			brightStarCount--;
@@ -382,10 +384,12 @@ public class Level
 					continue;
 				
 				//서로 자리바꿈.
+				int originalKeyImage = originalPair.Key.ImageIndex;
+				int originalValueImage = originalPair.Value.ImageIndex;
 				originalPair.Key.Shuffle (otherPair.Key.ImageIndex);
 				originalPair.Value.Shuffle (otherPair.Value.ImageIndex);
-				otherPair.Key.Shuffle (originalPair.Key.ImageIndex);
-				otherPair.Value.Shuffle (originalPair.Value.ImageIndex);
+				otherPair.Key.Shuffle (originalKeyImage);
+				otherPair.Value.Shuffle (originalValueImage);
 			}
 		}
 
@@ -407,7 +411,7 @@ public class Level
 
 		int tileCount = (randomCount / 2) - flowerSeasonCount;
 		// Each pool index is used quotient times, and remainder extra picks come from the pool.
-		// For 40 pairs and a 33-entry pool: one full pass plus 7 extra picks.
+		// For 50 pairs and the 40-entry pool: one full pass plus 10 extra picks.
 		int quotient = tileCount / _tilePool.Count;
 		int remainder = tileCount % _tilePool.Count;
 
@@ -419,8 +423,8 @@ public class Level
 		for (int r = 0; r < remainder; ) {
 			picked = _tilePool[UnityEngine.Random.Range (0, _tilePool.Count)];
 
-			//-- 몫의 수보다 많은경우 패스 
-			if (tileIndexList.FindAll (i => i == picked).Count > quotient) {
+			// A value already drawn once beyond what the full passes gave it is skipped.
+			if (tileIndexList.FindAll (i => i == picked).Count > quotient * _tilePool.FindAll (i => i == picked).Count) {
 				continue;
 			}
 
