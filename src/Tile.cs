@@ -76,6 +76,7 @@ public class Tile {
   public void Reset() {
     tileState = TileState.UNMATCHABLE;
     imageIndex = originImageIndex;
+    SetTypeByIndex(originImageIndex);
     SetMatchable(false);
   }
 
