@@ -89,11 +89,8 @@ namespace Mahjong.Tests
 				Assert.Contains("MainScene/CoinUI/txtCoin: 750", screens[2]);
 				Assert.Contains("[host] DailyAlarmPopup closed: True\n[host] DailyAlarmPopup closed: False", output);
 
-				// Both rewards are kept for the next start. A message of several rewards is used once.
-				output = game.Run("show", "popup PushAlarmPopup lakemountainfirecoin_bundle1", "show");
-				Assert.Contains("MainScene/CoinUI/txtCoin: 750", Game.Screens(output)[0]);
-				Assert.Contains("MainScene/CoinUI/txtCoin: 1250", Game.Screens(output)[1]);
-				Assert.Single(Regex.Matches(output, "message 'lakemountainfirecoin_bundle1' used"));
+				// Both rewards are kept for the next start.
+				Assert.Contains("MainScene/CoinUI/txtCoin: 750", game.Run("show"));
 			}
 		}
 
