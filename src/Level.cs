@@ -317,13 +317,14 @@ public class Level
 				if (pickCount == 2) {
 					secondTile = belowTile [indiList [1]];
 				} else {
-					// With a single covering tile, its partner is any other matchable tile.
-					secondTile = matchable.Find (t => t != firstTile);
+					// With a single covering tile, its partner is any other matchable tile; when it is
+					// the only matchable tile, any other tile left.
+					secondTile = matchable.Find (t => t != firstTile) ?? tempList.Find (t => t != firstTile && t.State != Tile.TileState.MATCHED);
 				}
 			} else {
 				indiList = Enumerable.Range (0, matchable.Count).OrderBy (x => rnd.Next ()).Take (2).ToList ();
 				firstTile = matchable [indiList [0]];
-				secondTile = matchable [indiList [1]];
+				secondTile = indiList.Count > 1 ? matchable [indiList [1]] : tempList.Find (t => t != firstTile && t.State != Tile.TileState.MATCHED);
 			}
 
 			Debugger.Assert (firstTile != secondTile);
