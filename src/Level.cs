@@ -317,15 +317,18 @@ public class Level
 				if (pickCount == 2) {
 					secondTile = belowTile [indiList [1]];
 				} else {
-					// With a single covering tile, its partner is any other matchable tile; when it is
-					// the only matchable tile, any other tile left.
-					secondTile = matchable.Find (t => t != firstTile) ?? tempList.Find (t => t != firstTile && t.State != Tile.TileState.MATCHED);
+					// With a single covering tile, its partner is any other matchable tile.
+					secondTile = matchable.Find (t => t != firstTile);
 				}
 			} else {
 				indiList = Enumerable.Range (0, matchable.Count).OrderBy (x => rnd.Next ()).Take (2).ToList ();
 				firstTile = matchable [indiList [0]];
-				secondTile = indiList.Count > 1 ? matchable [indiList [1]] : tempList.Find (t => t != firstTile && t.State != Tile.TileState.MATCHED);
+				secondTile = indiList.Count > 1 ? matchable [indiList [1]] : null;
 			}
+
+			// A lone matchable tile is paired with any other tile left.
+			if (secondTile == null)
+				secondTile = tempList.Find (t => t != firstTile && t.State != Tile.TileState.MATCHED);
 
 			Debugger.Assert (firstTile != secondTile);
 			Debugger.Assert (firstTile != null);

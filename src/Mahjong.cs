@@ -269,16 +269,18 @@ public class Mahjong : ITileListener {
         if( count == 2) {
           o2 = topTiles[choicedIDs[1]];
         } else {
-          // With a single covering tile, its partner is any other free tile; when it is the only
-          // free tile, any other tile left, so the deal stays in pairs.
-          o2 = matchableTiles.Find(t => t != o1) ?? origins.Find(t => t != o1 && t.State != Tile.TileState.MATCHED);
+          // With a single covering tile, its partner is any other free tile.
+          o2 = matchableTiles.Find(t => t != o1);
         }
       } else {
         choicedIDs = Enumerable.Range(0, matchableTiles.Count).OrderBy(x => rnd.Next()).Take(2).ToList();
 
         o1 = matchableTiles[choicedIDs[0]];
-        o2 = choicedIDs.Count > 1 ? matchableTiles[choicedIDs[1]] : origins.Find(t => t != o1 && t.State != Tile.TileState.MATCHED);
+        o2 = choicedIDs.Count > 1 ? matchableTiles[choicedIDs[1]] : null;
       }
+
+      // A lone free tile is paired with any other tile left, so the deal stays in pairs.
+      if (o2 == null) o2 = origins.Find(t => t != o1 && t.State != Tile.TileState.MATCHED);
 
       Debugger.Assert(o1 != o2);
       Debugger.Assert(o1 != null);
