@@ -8,7 +8,7 @@ using Xunit;
 namespace Mahjong.Tests
 {
 	/// <summary>
-	/// Job 17 (daily puzzles). DailyScene is opened by name; its pages are this year's months, one
+	/// Daily puzzles. DailyScene is opened by name; its pages are this year's months, one
 	/// puzzle a day up to the 30th, and a day's faces are dealt at random (January 1st's are preset),
 	/// so the board is played by reading `board` between taps.
 	/// </summary>

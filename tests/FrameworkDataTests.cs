@@ -8,7 +8,7 @@ using Xunit;
 namespace Mahjong.Tests
 {
 	/// <summary>
-	/// The framework and data rules the jobs rest on: Scene, the pool and the pager (in process, on
+	/// The framework and data rules the game rests on: Scene, the pool and the pager (in process, on
 	/// screens of their own) and the star totals.
 	/// </summary>
 	[Collection("Engine")]

@@ -4,7 +4,7 @@ using Xunit;
 namespace Mahjong.Tests
 {
 	/// <summary>
-	/// Jobs 9 (level lost) and 10 (save and resume). Level CLASSIC-2 (pack 0, level 1) has fixed faces:
+	/// A level lost, and a board saved and resumed. Level CLASSIC-2 (pack 0, level 1) has fixed faces:
 	/// after its forced pair of 28s, pairing the lower row's two 10s leaves no free pair.
 	/// </summary>
 	public class LossResumeTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace Mahjong.Tests
 {
 	/// <summary>
-	/// The main, package and level scenes and the settings (jobs 11 to 14), and the rules they rest
+	/// The main, package and level scenes and the settings, and the rules they rest
 	/// on: pack unlocking, completed percentage, level paging and the update notice.
 	/// </summary>
 	public class MenuTests

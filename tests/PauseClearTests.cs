@@ -8,7 +8,7 @@ using Xunit;
 namespace Mahjong.Tests
 {
 	/// <summary>
-	/// Auto zoom, the pause menu and a cleared level (jobs 5, 7 and 8), and the clear popup's rules.
+	/// Auto zoom, the pause menu and a cleared level, and the clear popup's rules.
 	/// </summary>
 	public class PauseClearTests
 	{

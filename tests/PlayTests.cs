@@ -8,7 +8,7 @@ using Xunit;
 namespace Mahjong.Tests
 {
 	/// <summary>
-	/// Jobs 1 (start), 2 (play a level), 3 (hint), 4 (shuffle) and 6 (tutorial), and the rules they
+	/// The start, playing a level, the hint, the shuffle and the tutorial, and the rules they
 	/// rest on. The tutorial board (pack 0, level 0) has fixed faces: layer 1 holds 5, 39, 35, 37, 41, 5
 	/// at x 1..11, layer 0 holds 12, 21, 21, 12 at x 2..8 under it.
 	/// </summary>
@@ -81,7 +81,7 @@ namespace Mahjong.Tests
 			return false;
 		}
 
-		#region Jobs
+		#region Play
 
 		[Fact]
 		public void StartLoadsToTheTutorialBoardWithTheHudHiddenAndOpensEachPacksFirstLevel()

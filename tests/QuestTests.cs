@@ -6,7 +6,7 @@ using Xunit;
 namespace Mahjong.Tests
 {
 	/// <summary>
-	/// Job 16: quests tracked from the start, paid when achieved, listed in QuestScene.
+	/// Quests tracked from the start, paid when achieved, listed in QuestScene.
 	/// </summary>
 	public class QuestTests
 	{

@@ -10,8 +10,8 @@ using Xunit;
 namespace Mahjong.Tests
 {
 	/// <summary>
-	/// The daily reminder, the editor overlay and the splash (jobs 18 and 19), and the UI helpers the
-	/// prefabs carry (job 20), built here as a prefab would hold them and driven on the player loop.
+	/// The daily reminder, the editor overlay and the splash, and the UI helpers the
+	/// prefabs carry, built here as a prefab would hold them and driven on the player loop.
 	/// </summary>
 	[Collection("Engine")]
 	public class ReminderEditorUiTests

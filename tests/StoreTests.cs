@@ -11,7 +11,7 @@ using Xunit;
 namespace Mahjong.Tests
 {
 	/// <summary>
-	/// The store opened from a coin counter (job 15), the reward popups (job 18), and the rules they
+	/// The store opened from a coin counter, the reward popups, and the rules they
 	/// rest on: owned bundles, the coin offers' order, unpaid and paid purchases, the video reward.
 	/// </summary>
 	public class StoreTests
