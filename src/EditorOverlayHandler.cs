@@ -71,11 +71,11 @@ public class EditorOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 
 	#region Interface
 
-	public void OnEnterUIOveray(object param)
+	public void OnEnterUIOverlay(object param)
 	{
 	}
 
-	public void OnLeaveUIOveray()
+	public void OnLeaveUIOverlay()
 	{
 	}
 	#endregion

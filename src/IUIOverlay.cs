@@ -10,10 +10,10 @@ public interface IUIOverlay : IHandlerBase
 	/// 씬이 구동하는동안 항상 실행되는 Overlay. 해당 Overlay가 표시될 시 수행
 	/// </summary>
 	/// <param name="param">Parameter.</param>
-	void OnEnterUIOveray(object param);
+	void OnEnterUIOverlay(object param);
 
 	/// <summary>
 	/// 씬이 구동하는동안 항상 실행되는 Overlay. 해당 Overlay가 사라질 시 수행
 	/// </summary>
-	void OnLeaveUIOveray();
+	void OnLeaveUIOverlay();
 }

@@ -67,7 +67,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 
 	#region Interface
 
-	public void OnEnterUIOveray(object param)
+	public void OnEnterUIOverlay(object param)
 	{
 		acquireRoot.localPosition = acquireRootStart;
 		if (Director.IS_DEPLOY_COIN_UI && coinUi == null)
@@ -76,7 +76,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 			coinUi.InvalidateCoinCount();
 	}
 
-	public void OnLeaveUIOveray()
+	public void OnLeaveUIOverlay()
 	{
 		acquireRoot.localPosition = acquireRootOrigin;
 	}

@@ -164,13 +164,13 @@ namespace Mahjong.Tests
 			var go = new GameObject("camera");
 			tk2dCamera cam = go.AddComponent<tk2dCamera>();
 			Camera plain = go.GetComponent<Camera>();
-			plain.FitOrthgraphicSizeToWorld(new Vector2(10f, 20f));
+			plain.FitOrthographicSizeToWorld(new Vector2(10f, 20f));
 			Assert.Equal(10f, plain.orthographicSize);
-			plain.FitOrthgraphicSizeToWorld(new Vector2(30f, 20f));
+			plain.FitOrthographicSizeToWorld(new Vector2(30f, 20f));
 			Assert.Equal(10f, plain.orthographicSize);
 			cam.ChangeZoomFactorWithWorld(new Vector2(10f, 20f));
 			Assert.Equal(8f, cam.ZoomFactor);
-			cam.FitOrthgraphicSizeToWorld(new Vector2(10f, 20f));
+			cam.FitOrthographicSizeToWorld(new Vector2(10f, 20f));
 			Assert.Equal(10f, cam.CameraSettings.orthographicSize);
 
 			var board = new GameObject("board");

@@ -209,7 +209,7 @@ public static class Scene
 		}
 
 		overlay.SetActive(true);
-		overlay.GetComponent<IUIOverlay>().OnEnterUIOveray(param);
+		overlay.GetComponent<IUIOverlay>().OnEnterUIOverlay(param);
 	}
 
 	public static void CloseOverlay(string overlayName)
@@ -218,7 +218,7 @@ public static class Scene
 			return;
 
 		GameObject overlay = loaded[overlayName];
-		overlay.GetComponent<IUIOverlay>().OnLeaveUIOveray();
+		overlay.GetComponent<IUIOverlay>().OnLeaveUIOverlay();
 		overlay.SetActive(false);
 	}
 	#endregion

@@ -5,7 +5,7 @@ namespace HCP
     /// <summary>
     /// Callback signatures for listener start and stop and for formatting array entries.
     /// </summary>
-    public delegate void LIstenerStoppedEventHandler();
+    public delegate void ListenerStoppedEventHandler();
     public delegate void ListenerStartedEventHandler();
     public delegate object ArrayEntryFormatter(object item);
 }

@@ -10,7 +10,7 @@ namespace Alpha.CameraExtention
 	/// </summary>
 	public static class CameraExt
 	{
-		public static void FitOrthgraphicSizeToWorld (this Camera cam, Vector2 worldSize)
+		public static void FitOrthographicSizeToWorld (this Camera cam, Vector2 worldSize)
 		{
 			if (worldSize.x > worldSize.y) {
 			} else {
@@ -31,12 +31,12 @@ namespace Alpha.CameraExtention
 			}
 		}
 		
-		public static void FitOrthgraphicSizeToWorld (this tk2dCamera tk2dCam, Vector2 worldSize)
+		public static void FitOrthographicSizeToWorld (this tk2dCamera tk2dCam, Vector2 worldSize)
 		{
-			tk2dCam.FitOrthgraphicSizeToWorld(worldSize, Vector2.zero);
+			tk2dCam.FitOrthographicSizeToWorld(worldSize, Vector2.zero);
 		}
 		
-		public static void FitOrthgraphicSizeToWorld (this tk2dCamera tk2dCam, Vector2 worldSize, Vector2 offset)
+		public static void FitOrthographicSizeToWorld (this tk2dCamera tk2dCam, Vector2 worldSize, Vector2 offset)
 		{
 			tk2dCamera activeCam = (tk2dCam.InheritConfig == null) ? tk2dCam : tk2dCam.InheritConfig;
 			if (worldSize.x > worldSize.y) {
