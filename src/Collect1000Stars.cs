@@ -90,8 +90,7 @@ public class Collect1000Stars : MahjongQuest
             int currentCount = Data.TotalStarCount;
             // Not clamped: 1500 stars gives 1.5, so readers of this value should expect it above
             // 1.
-            float progress = (float)currentCount / (float)TARGET_COUNT;
-            return progress;
+            return (float)currentCount / TARGET_COUNT;
         }
     }
 

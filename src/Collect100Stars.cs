@@ -88,8 +88,7 @@ public class Collect100Stars : MahjongQuest
         {
             int currentCount = Data.TotalStarCount;
             // Not clamped: 250 stars gives 2.5, although GetProgress caps its text at the target.
-            float progress = (float)currentCount / (float)TARGET_COUNT;
-            return progress;
+            return (float)currentCount / TARGET_COUNT;
         }
     }
 
@@ -108,8 +107,8 @@ public class Collect100Stars : MahjongQuest
         int counter = Data.TotalStarCount;
         // Caps the shown count at the target, so 250 stars shows "100/100"; Progress is not capped
         // the same way.
-        int add = (counter >= TARGET_COUNT) ? TARGET_COUNT : counter;
-        return string.Format("{0}/{1}", add, TARGET_COUNT);
+        int shownCount = (counter >= TARGET_COUNT) ? TARGET_COUNT : counter;
+        return string.Format("{0}/{1}", shownCount, TARGET_COUNT);
     }
 
     void OnAchieved()

@@ -88,8 +88,7 @@ public class Collect4000Stars : MahjongQuest
         {
             int currentCount = Data.TotalStarCount;
             // Not clamped: 6000 stars gives 1.5.
-            float progress = (float)currentCount / (float)TARGET_COUNT;
-            return progress;
+            return (float)currentCount / TARGET_COUNT;
         }
     }
 

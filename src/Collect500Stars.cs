@@ -88,8 +88,7 @@ public class Collect500Stars : MahjongQuest
         {
             int currentCount = Data.TotalStarCount;
             // Not clamped: 750 stars gives 1.5.
-            float progress = (float)currentCount / (float)TARGET_COUNT;
-            return progress;
+            return (float)currentCount / TARGET_COUNT;
         }
     }
 

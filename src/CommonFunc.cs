@@ -49,18 +49,18 @@ public class CommonFunc {
 				heightInWorld = BMTool.ConvertPixelToWorldLength(cam, height);				
 			}
 			
-			tk2dCamera TK2D_CAM = cam.GetComponent<tk2dCamera>();
+			tk2dCamera tk2dCam = cam.GetComponent<tk2dCamera>();
 			// Screen extents are read from the inherited config camera when there is one.
-			if(TK2D_CAM.InheritConfig != null) {
-				TK2D_CAM = TK2D_CAM.InheritConfig;
+			if(tk2dCam.InheritConfig != null) {
+				tk2dCam = tk2dCam.InheritConfig;
 			}
 			
-			Rect rt = TK2D_CAM.ScreenExtents;
+			Rect rt = tk2dCam.ScreenExtents;
 			Vector3 cameraPos = cam.transform.position;
 			// Moves cameraPos.y to the visible bottom edge plus the banner height. For a
 			// bottom-left origin that means adding the extents' y; for a centred origin it means
 			// subtracting half the height.
-			if(TK2D_CAM.CameraSettings.orthographicOrigin == tk2dCameraSettings.OrthographicOrigin.BottomLeft)
+			if(tk2dCam.CameraSettings.orthographicOrigin == tk2dCameraSettings.OrthographicOrigin.BottomLeft)
 				cameraPos.y = cameraPos.y + rt.y + heightInWorld;
 			else
 				cameraPos.y = cameraPos.y - (rt.height * 0.5f) + (heightInWorld);
@@ -75,8 +75,7 @@ public class CommonFunc {
 	
 	public static float BannerHeightInWorld (tk2dCamera tk2dCam)
 	{
-		Camera cam = tk2dCam.ScreenCamera;
-		return BannerHeightInWorld(cam);
+		return BannerHeightInWorld(tk2dCam.ScreenCamera);
 	}
 	
 	/// <summary>
@@ -121,8 +120,8 @@ public class CommonFunc {
 		target.localScale = Vector3.zero;
 		target.gameObject.SetActive(true);
 		
-		Vector3 movemementVec = new Vector3(scaleValue, scaleValue, 1f);
-		return HOTween.To(target, duration, new TweenParms().Prop("localScale", movemementVec));
+		Vector3 targetScale = new Vector3(scaleValue, scaleValue, 1f);
+		return HOTween.To(target, duration, new TweenParms().Prop("localScale", targetScale));
 	}
 	
 	public static Tweener CloseOutAnimation (Transform target, float duration)
@@ -143,7 +142,7 @@ public class CommonFunc {
 	public static Tweener BounceAnimation (Transform target, float duration, float scaleValue)
 	{
 		Debugger.Assert(target != null);
-		Vector3 movemementVec = new Vector3(scaleValue, scaleValue, 1f);
+		Vector3 targetScale = new Vector3(scaleValue, scaleValue, 1f);
 		if(!target.gameObject.activeSelf) {
 			target.gameObject.SetActive(true);
 		}
@@ -153,7 +152,7 @@ public class CommonFunc {
 		target.localScale = new Vector3(scaleValue * 0.8f, scaleValue * 0.8f, 1f);
 		
 		TweenParms tweenParms = new TweenParms();
-		tweenParms.Prop("localScale", movemementVec);
+		tweenParms.Prop("localScale", targetScale);
 		tweenParms.Ease(EaseType.EaseOutElastic, 1.5f);
 		return HOTween.To(target, duration, tweenParms);
 	}

@@ -65,7 +65,7 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase  {
 			pack.SaveContext();
 			
 			Data.Level level = pack.levels[currentLevelNumber];
-			bestTime = level.@record.bestTime;
+			bestTime = level.record.bestTime;
 		
 			clearTimeText.text = CommonFunc.FloatToTimeFormat(clearTime);
 			
@@ -83,7 +83,7 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase  {
 				bestTime = clearTime;
 				// The stored best is truncated to whole seconds while the shown best keeps the
 				// float.
-				level.@record.bestTime = (int)clearTime;
+				level.record.bestTime = (int)clearTime;
 				level.SaveContext();
 			}
 			
@@ -93,7 +93,7 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase  {
 			PlayFireWork();
 
 			//update daily level record
-			level.@record.clearCount++;
+			level.record.clearCount++;
 			level.SaveContext();
 			
 			//only daily mode
@@ -113,11 +113,10 @@ public class DailyClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase  {
 		}
 
 		// Runs even without a param, when pack is still null.
-		var dayCount = CommonFunc.GetDaysInDailyMonth(currentPackNumber);
-		ShowMonthCompletePopup(pack, dayCount);
+		ShowMonthCompletePopup(pack, CommonFunc.GetDaysInDailyMonth(currentPackNumber));
 
 		//clear saved game if was saed game mode
-		if (DataContainer<Root>.Data.gameData.@record.isSaveGameDaily) {
+		if (DataContainer<Root>.Data.gameData.record.isSaveGameDaily) {
 			DataContainer<Root>.Data.gameData.DeleteSavedGame();
 		}
 	}

@@ -30,14 +30,14 @@ public class DailyFailPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase {
 			object[] data = (object[])param;
 			PriveLio.Diagnostics.Debugger.Assert(data.Length == 2);
 			clearTime = (float)data[0];
-			Level lowParam = (Level)data[1];
-			Data.Level mLevel = DataContainer<Root>.Data.dailyPacks[lowParam.PackNumber].levels[lowParam.LevelNumber];
-			bestTime = mLevel.@record.bestTime;
+			Level playedLevel = (Level)data[1];
+			Data.Level mLevel = DataContainer<Root>.Data.dailyPacks[playedLevel.PackNumber].levels[playedLevel.LevelNumber];
+			bestTime = mLevel.record.bestTime;
 			
 			clearTimeText.text = CommonFunc.FloatToTimeFormat(clearTime);
 
 			// A level never cleared shows "--" instead of a zero best time.
-			if(mLevel.@record.clearCount > 0){
+			if(mLevel.record.clearCount > 0){
 				bestTimeText.text = CommonFunc.FloatToTimeFormat(bestTime);
 			}else {
 				bestTimeText.text = "--";

@@ -73,7 +73,7 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 		
         // This is the zero-based index into dayItems; when returning from play, it is replaced by
         // the level index that was passed in.
-        int today = CommonFunc.Today.Day - 1;
+        int dayIndex = CommonFunc.Today.Day - 1;
 
         int currentPageIndex = CommonFunc.GetCurrentDailyMonth();
 
@@ -93,12 +93,12 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
                 {
                     // Returning from play reopens the same month and day that was just played.
                     currentPageIndex = (int)p[1];
-                    today = (int)p[2];
+                    dayIndex = (int)p[2];
                 }
             }
         }
 
-        SetupPager(currentPageIndex, today);
+        SetupPager(currentPageIndex, dayIndex);
     }
 
     void PrepareCalendar()
@@ -118,9 +118,9 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
         }
     }
 
-    private void SelectDay(int Index)
+    private void SelectDay(int index)
     {
-        DayItem day = dayItems[Index];
+        DayItem day = dayItems[index];
 
         // A day past the pack's levels (the 31st) has no puzzle to pick.
         if (day.Level == null)
@@ -198,7 +198,7 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 	#endregion
 
 	#region Setup
-   private void SetupPager(int currentPage, int today)
+   private void SetupPager(int currentPage, int dayIndex)
     {
         if(pager.customPages.Length == 0)
         {
@@ -211,8 +211,8 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 			{
 				GameObject obj = BMPool.GetItem("DailyPaint", paints.transform);
                 
-                DailyPaint dc = obj.GetComponent<DailyPaint>();
-                dc.SetData(i);
+                DailyPaint paint = obj.GetComponent<DailyPaint>();
+                paint.SetData(i);
 
 				obj.transform.localPosition = new Vector3(i * pager.PageGap, 0, -0.1f);
 
@@ -225,8 +225,8 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
         {
             for(int i = 0; i < pager.customPages.Length; i++)
             {
-                DailyPaint dc = pager.customPages[i].GetComponent<DailyPaint>();
-                dc.SetData(i);
+                DailyPaint paint = pager.customPages[i].GetComponent<DailyPaint>();
+                paint.SetData(i);
             }
         }
 
@@ -237,7 +237,7 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
         
         // This must run after UpdateCalendar, because OnClickDay reads the Level that SetData
         // assigns.
-        SelectDay(today);
+        SelectDay(dayIndex);
 
         SetPageButton(currentPage);
     }
@@ -405,13 +405,13 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
         BMSoundHelper.Play("button_common", false, 1.0f);
         
         // A day cleared at least once is replayed without a video.
-        bool isChangeLogPlan = currentSelected.Level.record.clearCount > 0;
+        bool isReplay = currentSelected.Level.record.clearCount > 0;
         bool isTodayPuzzle = currentSelected.State == DayItem.DayState.TODAY;
         // Only an uncleared past day (not today and not yet cleared) counts as a daily-ad play.
-        Director.isDailyAd = !isChangeLogPlan && !isTodayPuzzle;
+        Director.isDailyAd = !isReplay && !isTodayPuzzle;
 
 		// If no video can be shown, the puzzle starts without one.
-		if(!isTodayPuzzle && !isChangeLogPlan && AdManager.IsPossibleToShowVideo())
+		if(!isTodayPuzzle && !isReplay && AdManager.IsPossibleToShowVideo())
 		{
 			AdManager.ShowVideo("videoReward", (bool success)=>
 			{
@@ -448,7 +448,7 @@ public class DailySceneHandler : MonoBehaviour, IGameScene, IScrollLevel
 
         // The icon appears only for the video-gated case, so the text is offset to make room for
         // it.
-        this.startIcon.SetActive(!isTodayPuzzle && !isReplayCase); 
+        startIcon.SetActive(!isTodayPuzzle && !isReplayCase); 
         startText.transform.localPosition = isTodayPuzzle || isReplayCase ? 
             new Vector3(-0.11f, -0.06f, -0.5f) : new Vector3(0.27f, -0.06f, -0.5f);
 

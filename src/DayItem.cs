@@ -42,12 +42,12 @@ public class DayItem : BMRecycler
     /// <summary>
     /// Alpha 102 out of 255 on the disabled text dims days that cannot be played.
     /// </summary>
-    private Color TODAY_COLOR = (Color)new Color32(255, 248, 118, 255);     // ff f8 76
-    private Color TEXT_NORMAL_COLOR = (Color)new Color32(146, 231, 184, 255);        // 92 e7 B8
-    private Color TEXT_SELECT_COLOR = (Color)new Color32(230, 254, 241, 255); // E6 FE F1
-    private Color TEXT_DISABLED_COLOR = (Color)new Color32(146, 231, 184, 102);      // 92 e7 B8
-    private Color BG_PAST_COLOR = (Color)new Color32(0, 0, 0, 92);                   // 00 00 00
-    private Color BG_SELECT_COLOR = (Color)new Color32(69, 155, 128, 255);    // 45 9B 80
+    private Color TODAY_COLOR = new Color32(255, 248, 118, 255);     // ff f8 76
+    private Color TEXT_NORMAL_COLOR = new Color32(146, 231, 184, 255);        // 92 e7 B8
+    private Color TEXT_SELECT_COLOR = new Color32(230, 254, 241, 255); // E6 FE F1
+    private Color TEXT_DISABLED_COLOR = new Color32(146, 231, 184, 102);      // 92 e7 B8
+    private Color BG_PAST_COLOR = new Color32(0, 0, 0, 92);                   // 00 00 00
+    private Color BG_SELECT_COLOR = new Color32(69, 155, 128, 255);    // 45 9B 80
 
     public System.Action<DayItem> onClickDay;
 
@@ -170,9 +170,7 @@ public class DayItem : BMRecycler
             clearMark.gameObject.SetActive(true);
             dayText.gameObject.SetActive(false);
             
-            bool isClearOnDay = pack.IsClearOnDay(index);
-
-            if(isClearOnDay)
+            if(pack.IsClearOnDay(index))
             {
                 clearMark.SetSprite("badge_gold");
             }

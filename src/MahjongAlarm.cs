@@ -40,11 +40,11 @@ public class MahjongAlarm
 			int rand = UnityEngine.Random.Range(0, notifications.Length);
 			messageBody = notifications[rand];
 			
-			DateTime temp = DateTime.Now.AddDays(1);
+			DateTime tomorrow = DateTime.Now.AddDays(1);
 			
 			// Fires tomorrow at 18 o'clock, keeping the current minute; for example, calling at
 			// 09:42 gives tomorrow at 18:42.
-			DateTime date = new DateTime(temp.Year, temp.Month, temp.Day, 18, temp.Minute, 0);
+			DateTime date = new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, 18, tomorrow.Minute, 0);
 			Debug.Log("Notification Time : " + date);
 			
 			// The stored date is the fire day at midnight, so the age check above counts from the

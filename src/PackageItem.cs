@@ -92,9 +92,9 @@ public class PackageItem : BMRecycler {
     if(pack.needStarCount > 0 && pack.record.isLocked) {
       if( DataContainer<Data.Root>.Data.TotalStarCount < pack.needStarCount) {
         // The popup gets the shortfall. Example: needing 30 stars with 22 earned passes 8.
-        int needStarCount = pack.needStarCount - DataContainer<Data.Root>.Data.TotalStarCount;
+        int missingStarCount = pack.needStarCount - DataContainer<Data.Root>.Data.TotalStarCount;
 
-        Scene.ShowPopup("PackageLockPopup", needStarCount, OnCloseLockPopup);
+        Scene.ShowPopup("PackageLockPopup", missingStarCount, OnCloseLockPopup);
       } else {
       }
     } else {

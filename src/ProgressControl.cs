@@ -100,7 +100,7 @@ public class ProgressControl : MonoBehaviour
         }
         else if (t > cond2)
         {            
-            float p = (t - cond2) / (2 * x3Area);
+            float p = (t - cond2) / x2Area;
             // Lerp clamps, so the bar stays at 0 beyond cond2 + 2·x3Area.
             SetProgress(Mathf.Lerp(0.5f, 0f, p));
         }

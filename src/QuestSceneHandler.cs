@@ -151,7 +151,7 @@ public class QuestSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 	/// </summary>
 	bool isNewAchieved(MahjongQuest quest) {
 		int index = quest.GroupIndex * 100 + quest.Index;
-		return !DataContainer<Root>.Data.gameData.@record.achievedQuestIndices.Contains(index);
+		return !DataContainer<Root>.Data.gameData.record.achievedQuestIndices.Contains(index);
 	}
 
 	/// <summary>
@@ -162,17 +162,17 @@ public class QuestSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 		var allAchievedQuestCount = allQuest.FindAll(delegate (Quest q) {
 			return q.State == STATE.ACHIEVED;
 		}).Count;
-		var userAchievedQuestCount = DataContainer<Root>.Data.gameData.@record.achievedQuestIndices.Count;
+		var userAchievedQuestCount = DataContainer<Root>.Data.gameData.record.achievedQuestIndices.Count;
 		Debugger.Assert(allAchievedQuestCount >= userAchievedQuestCount, "QuestSceneHandler.SetCompleteTapState - achieved quest count is wrong");
 		var hasAchievement = allAchievedQuestCount > userAchievedQuestCount;
 		questNoticeBadge.SetActive(hasAchievement);
 	}
 
 	void UpdateAchievedQuestIndices(List<QuestItem> items) {
-		var indices = DataContainer<Root>.Data.gameData.@record.achievedQuestIndices;
+		var indices = DataContainer<Root>.Data.gameData.record.achievedQuestIndices;
 		foreach(var item in items) {
 			if(!indices.Contains(item.QuestIndex)) {
-				DataContainer<Root>.Data.gameData.@record.achievedQuestIndices.Add(item.QuestIndex);
+				DataContainer<Root>.Data.gameData.record.achievedQuestIndices.Add(item.QuestIndex);
 			}
 		}
 		DataContainer<Root>.Data.gameData.SaveContext();
@@ -184,7 +184,7 @@ public class QuestSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 	void CalculateScrollAreaLength(float totalLength) {
 		float verticalMargin = 2;
 		scrollArea.ContentLength = totalLength + verticalMargin;
-		scrollArea.VisibleAreaLength = Mathf.Abs(14f);
+		scrollArea.VisibleAreaLength = 14f;
 	}
 
 	#region event handler

@@ -32,8 +32,7 @@ public class TipPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     /// </summary>
     public void Init()
     {
-        var isRich = false;
-        isRich = PriveLio.Store.UncleBill.IsRich; 
+        var isRich = PriveLio.Store.UncleBill.IsRich;
         beforeBuying.SetActive(!isRich);
         afterBuying.SetActive(isRich);
     }
