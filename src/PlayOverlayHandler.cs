@@ -126,7 +126,7 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 
 		const float xOffset = 0.05f;
 		const float yOffset = -0.06f;
-		const float zOffset = 0.37f;
+		const float halfGapX = 0.37f;
 		float zOffAdj = -2.0f + acquireOffsetZ;
 		
 		float moveTime = AnimationTime.TILE_MOVE_TIME;
@@ -163,15 +163,15 @@ public class PlayOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
 		// do not cross paths or flicker in depth.
 		if (tile1Point.x > tile2Point.x)
 		{
-			dest1.x += xOffset + zOffset;
-			dest2.x += xOffset - zOffset;
+			dest1.x += xOffset + halfGapX;
+			dest2.x += xOffset - halfGapX;
 			dest1.z = zOffAdj - 0.1f;
 			dest2.z = zOffAdj;
 		}
 		else
 		{
-			dest1.x += xOffset - zOffset;
-			dest2.x += xOffset + zOffset;
+			dest1.x += xOffset - halfGapX;
+			dest2.x += xOffset + halfGapX;
 			dest1.z = zOffAdj;
 			dest2.z = zOffAdj - 0.1f;
 		}

@@ -118,9 +118,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         }
         else if (param != null && param is Data.Level)
         {
-            Data.Level lv = (Data.Level)param;
-
-            StartGame(lv);
+            StartGame((Data.Level)param);
         }
     }
 
@@ -303,9 +301,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         if (mahjong == null || mahjong.State != Mahjong.GameState.PLAY)
             return;
 
-        Mahjong.GameState state = mahjong.State;
-
-        if (state == Mahjong.GameState.PAUSE)
+        if (mahjong.State == Mahjong.GameState.PAUSE)
             return;
 
         controller.Pause();
@@ -409,8 +405,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 
     private void AnimateAutoZoomText(bool isOn)
     {
-        string str = isOn ? "Auto Fit On" : "Auto Fit Off";
-        autoZoomText.text = str;
+        autoZoomText.text = isOn ? "Auto Fit On" : "Auto Fit Off";
         PlayZoomTextSequence();
     }
 
@@ -722,9 +717,7 @@ public class PlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         ++level.record.continueCount;
         level.SaveContext();
 
-        string state = string.Format("{0}", level.record.continueCount);
-
-        DWATTHelper.logEvent(stageFullName, state);
+        DWATTHelper.logEvent(stageFullName, string.Format("{0}", level.record.continueCount));
     }
 
     private void OnCloseClearPopup(object obj)

@@ -271,7 +271,7 @@ public class TileUI : BMRecycler
         HOTween.Complete(transform);
         HOTween.To(transform, SHUFFLE_ANIM_DURATION, new TweenParms().Prop("localPosition", originLocalPos).Ease(EaseType.EaseOutSine));
     }
-    public void DisableColloder()
+    public void DisableCollider()
     {
         GetComponent<BoxCollider>().enabled = false;
     }

@@ -122,12 +122,12 @@ public class TileUtil
 	
 	public static bool HasSameUpperTile (List<Tile> targetList, Tile tile)
 	{
-		List<Tile> list = targetList.FindAll(delegate(Tile t) {
+		List<Tile> upperTiles = targetList.FindAll(delegate(Tile t) {
 			return (t.LayerIndex == (tile.LayerIndex + 1)) && t.ContainBounds(tile.Bounds);
 		});
 		
 		// Only the first tile above decides the result; later ones are never checked.
-		foreach(Tile t in list)
+		foreach(Tile t in upperTiles)
 		{
 			switch(tile.Type)
 			{
@@ -154,11 +154,9 @@ public class TileUtil
 		Debugger.Assert(pt.x >= 0);
 		Debugger.Assert(pt.y >= 0);
 		
-		Tile result = targetList.Find(delegate(Tile t) {
+		return targetList.Find(delegate(Tile t) {
 			return (t.LayerIndex == layerIndex) && t.ContainPoint(pt);
 		});
-		
-		return result;
 	}
 	
 	/// <summary>

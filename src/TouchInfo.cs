@@ -165,7 +165,7 @@ struct TouchInfo
     private static void FixPuzzleCtrlPosition()
     {
         Vector3 pos = board.position;
-        float s = board.transform.localScale.x - 1f;
+        float s = board.localScale.x - 1f;
         float x = (viewRect.width * 0.5f) * (s);
         float y = (viewRect.height * 0.5f) * (s);
         if (pos.y > (viewRect.center.y + y))

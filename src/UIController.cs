@@ -185,8 +185,8 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
         // Ground coordinates are centred on the middle of the layout before scaling, so the board
         // is built around the local origin of "board".
-        float centerX = (float)(minX + maxX) / 2f;
-        float centerY = (float)(maxY + minY) / 2f;
+        float centerX = (minX + maxX) / 2f;
+        float centerY = (maxY + minY) / 2f;
 
         for (int i = 0; i < _tiles.Count; i++)
         {
@@ -306,11 +306,11 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
     private IEnumerator CoStartAnimation()
     {
-        int totalLayer = mahjong.CurrentLevel.TopLayerIndex;
+        int topLayer = mahjong.CurrentLevel.TopLayerIndex;
 
         isShuffleOn = true;
 
-        for (int i = totalLayer; i >= 0; i--)
+        for (int i = topLayer; i >= 0; i--)
         {
             foreach (var tileUI in tiles)
             {
@@ -331,7 +331,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
         List<TileUI> targetTiles = new List<TileUI>();
         int waitCount = 0;
 
-        for (int i = 0; i <= totalLayer; i++)
+        for (int i = 0; i <= topLayer; i++)
         {
             targetTiles = tiles.FindAll(t => t.LayerIndex == i &&
                     t.gameObject.activeSelf);
@@ -346,7 +346,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
                 tileUI.PlayEnterAnim();
 
-                if (waitCount == totalLayer + 1)
+                if (waitCount == topLayer + 1)
                 {
                     yield return new WaitForSeconds(UnityEngine.Random.Range(0f, 0.05f));
                     BMSoundHelper.Play("tile_fall");
@@ -365,7 +365,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
     private IEnumerator CoStartAnimation2()
     {
-        int totalLayer = mahjong.CurrentLevel.TopLayerIndex;
+        int topLayer = mahjong.CurrentLevel.TopLayerIndex;
         int centerX = mahjong.CurrentLevel.CenterX;
         List<TileUI> shuffleTiles = new List<TileUI>();
 
@@ -380,7 +380,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
         // All unmatched tiles move off screen before the 0.5 s wait. The outer layer loop does not
         // change which tiles are moved.
-        for (int i = totalLayer; i >= 0; i--)
+        for (int i = topLayer; i >= 0; i--)
         {
             foreach (var tileUI in tiles)
             {
@@ -396,7 +396,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
         yield return new WaitForSeconds(.5f);
 
-        for (int i = 0; i <= totalLayer; i++)
+        for (int i = 0; i <= topLayer; i++)
         {
             shuffleTiles = tiles.FindAll(t => t.LayerIndex == i &&
                 t.gameObject.activeSelf);
@@ -644,7 +644,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
     private IEnumerator CoShuffle(bool isFree)
     {
-        int totalLayer = mahjong.CurrentLevel.TopLayerIndex;
+        int topLayer = mahjong.CurrentLevel.TopLayerIndex;
         int centerX = mahjong.CurrentLevel.CenterX;
         List<TileUI> shuffleTiles = new List<TileUI>();
 
@@ -662,11 +662,11 @@ public class UIController : MonoBehaviour, IMahjongInterface
         }
 
         // The text stays up for 0.4 s per layer, roughly the time one layer takes to go out.
-        PlayShuffleTextSequence(totalLayer + 1);
+        PlayShuffleTextSequence(topLayer + 1);
 
         // Layers are sent away from the top down and brought back from the bottom up, 0.2 s per
         // layer, so the stack takes itself apart and builds itself again in a believable order.
-        for (int i = totalLayer; i >= 0; i--)
+        for (int i = topLayer; i >= 0; i--)
         {
             shuffleTiles = tiles.FindAll(t => t.LayerIndex == i &&
                 mahjong[t.X, t.Y, t.Z].State != Tile.TileState.MATCHED);
@@ -698,7 +698,7 @@ public class UIController : MonoBehaviour, IMahjongInterface
         if (onUpdateMatchableCount != null)
             onUpdateMatchableCount(mahjong.GetMatchablePairCount());
 
-        for (int i = 0; i <= totalLayer; i++)
+        for (int i = 0; i <= topLayer; i++)
         {
             shuffleTiles = tiles.FindAll(t => t.LayerIndex == i &&
                 mahjong[t.X, t.Y, t.Z].State != Tile.TileState.MATCHED);
@@ -893,9 +893,9 @@ public class UIController : MonoBehaviour, IMahjongInterface
         // The tiles two columns away on each side, one row above, one row below and on the same
         // row, are checked; the first unmatched tile found on each side shakes too, to show what
         // blocks the tap. Coordinates are clamped at 0 so the indexer never gets a negative value.
-        Vector3 rightPos = new Vector3(pos.x - 2, pos.y, pos.z);
-        Vector3 leftPos = new Vector3(pos.x + 2, pos.y, pos.z);
-        Vector3[] linePos = new Vector3[] { rightPos, leftPos };
+        Vector3 leftPos = new Vector3(pos.x - 2, pos.y, pos.z);
+        Vector3 rightPos = new Vector3(pos.x + 2, pos.y, pos.z);
+        Vector3[] linePos = new Vector3[] { leftPos, rightPos };
         Vector3[] sidePos = new Vector3[] { Vector3.up,
                                             -Vector3.up,
                                             Vector3.zero};
@@ -946,10 +946,8 @@ public class UIController : MonoBehaviour, IMahjongInterface
 
             foreach (var b in self.Bounds)
             {
-                Point bound = b;
-
                 Tile coveringTile = mahjong.Tiles.Find(t => t.LayerIndex == self.LayerIndex + 1 &&
-                    t.ContainPoint(bound));
+                    t.ContainPoint(b));
 
                 if (coveringTile != null &&
                     coveringTile.State != Tile.TileState.MATCHED)
@@ -1030,8 +1028,8 @@ public class UIController : MonoBehaviour, IMahjongInterface
         }
 
         // Colliders are switched off first so that a tile on its way out cannot be clicked again.
-        tile1.DisableColloder();
-        tile2.DisableColloder();
+        tile1.DisableCollider();
+        tile2.DisableCollider();
 
         Sequence matchSeq = PlayMatchEffect(tile1, tile2);
         matchSeq.Play();
