@@ -90,7 +90,7 @@ public class Level
 	public Level (Data.Level lv, ITileListener _listener)
 	{
 		Debugger.Assert (lv != null);
-		int playTime = (int)DataContainer<Data.Root>.Data.gameData.record.savedPlayTime;
+		int playTime = DataContainer<Data.Root>.Data.gameData.record.savedPlayTime;
 
 		packNum = DataContainer<Data.Root>.Data.GetPackageIndex (lv);
 		levelNum = lv.index;
@@ -200,8 +200,7 @@ public class Level
 		Debugger.Assert (randomTilesCount % 2 == 0);
 		if (randomTilesCount > 0) {
 
-			List<Tile> generatedTile = new List<Tile> ();
-			generatedTile = GenerateRandomTileSet (tempList, tilePool, randomTilesCount);
+			List<Tile> generatedTile = GenerateRandomTileSet (tempList, tilePool, randomTilesCount);
 
 			foreach (Tile t in tempList) {
 				if (t.ImageIndex != 0)
@@ -258,18 +257,18 @@ public class Level
 
 	private int GetLevelMileStone (int tileCount)
 	{
-		float miliestone = 0;
+		float milestone = 0;
 
 		// Examples: 20 tiles gives 30, 40 tiles gives 55, 100 tiles gives 200. Under 30 tiles the
 		// goal is fixed at 30.
 		if (tileCount < 30)
-			miliestone = 30;
+			milestone = 30;
 		else if (tileCount >= 30 && tileCount < 80)
-			miliestone = (2.5f * tileCount) - 45;
+			milestone = (2.5f * tileCount) - 45;
 		else
-			miliestone = (2.5f * tileCount) - 50;
+			milestone = (2.5f * tileCount) - 50;
 
-		return (int)miliestone;
+		return (int)milestone;
 	}
 
 	//-- 뒷배경 생성
@@ -295,7 +294,7 @@ public class Level
 		}
 
 		//--?가 들어갈 인덱스 추출 = 패 / 2
-		List<int> randomIndicies = GetRandomTileIndices (_tilePool, randomCount);
+		List<int> randomIndices = GetRandomTileIndices (_tilePool, randomCount);
 
 		int indiIndex = 0;
 		List<int> indiList = new List<int> ();
@@ -309,13 +308,13 @@ public class Level
 
 			// below Tiles 존재하는 경우 -> below tile만 고려한다
 			if (matchable.FindAll (t => TileUtil.HasBelowTiles (tempList, t)).Count > 0) {
-				List<Tile> belowTile = matchable.FindAll (t => TileUtil.HasBelowTiles (tempList, t));
-				int pickCount = belowTile.Count > 1 ? 2 : 1;
-				indiList = Enumerable.Range (0, belowTile.Count).OrderBy (x => rnd.Next ()).Take (pickCount).ToList ();
+				List<Tile> topTiles = matchable.FindAll (t => TileUtil.HasBelowTiles (tempList, t));
+				int pickCount = topTiles.Count > 1 ? 2 : 1;
+				indiList = Enumerable.Range (0, topTiles.Count).OrderBy (x => rnd.Next ()).Take (pickCount).ToList ();
 
-				firstTile = belowTile [indiList [0]];
+				firstTile = topTiles [indiList [0]];
 				if (pickCount == 2) {
-					secondTile = belowTile [indiList [1]];
+					secondTile = topTiles [indiList [1]];
 				} else {
 					// With a single covering tile, its partner is any other matchable tile.
 					secondTile = matchable.Find (t => t != firstTile);
@@ -336,14 +335,14 @@ public class Level
 		
 
 			if(firstTile != null)
-				firstTile.Shuffle (randomIndicies[indiIndex]);
+				firstTile.Shuffle (randomIndices[indiIndex]);
 
 			// Season and flower tiles match anything in their group, so the partner gets a random
 			// member rather than the same index.
-			if (IsSpecialIndex (randomIndicies [indiIndex])) {
+			if (IsSpecialIndex (randomIndices [indiIndex])) {
 
 				int pickedValue = 0;
-				if (seasonTiles.Contains (randomIndicies [indiIndex])) {
+				if (seasonTiles.Contains (randomIndices [indiIndex])) {
 					pickedValue = seasonTiles [UnityEngine.Random.Range (0, seasonTiles.Count)];
 				} 
 				else {
@@ -355,7 +354,7 @@ public class Level
 
 			} else {
 				if (secondTile != null)
-					secondTile.Shuffle (randomIndicies [indiIndex]);
+					secondTile.Shuffle (randomIndices [indiIndex]);
 			}
 
 			if(firstTile != null)

@@ -222,7 +222,7 @@ public class Mahjong : ITileListener {
   public void Shuffle() {
     List<Tile> origins = new List<Tile>();
     List<int> imageIndices = new List<int>();
-    Dictionary<Tile, Tile> tiles = new Dictionary<Tile, Tile>();
+    Dictionary<Tile, Tile> simulatedPairs = new Dictionary<Tile, Tile>();
 
     // Uses System.Random for picking pairs and UnityEngine.Random for picking images, so the two
     // draws are independent streams.
@@ -288,7 +288,7 @@ public class Mahjong : ITileListener {
 
       // Each key is the first tile of a simulated pair; Add throws if the same tile is picked as a
       // key twice.
-      tiles.Add(o1, o2);
+      simulatedPairs.Add(o1, o2);
 
       if(o1 != null) {
         o1.Matched();
@@ -309,7 +309,7 @@ public class Mahjong : ITileListener {
     // The board's own tiles of each dealt pair, which the second pass swaps images between.
     Dictionary<Tile, Tile> boardPairs = new Dictionary<Tile, Tile>();
 
-    foreach(KeyValuePair<Tile, Tile> t in tiles) {
+    foreach(KeyValuePair<Tile, Tile> t in simulatedPairs) {
       Tile tile1 = t.Key;
       Tile tile2 = t.Value;
 
@@ -407,9 +407,7 @@ public class Mahjong : ITileListener {
     if(target.LayerIndex + 1 < currentLevel.TopLayerIndex) {
       
       foreach(Point p in target.Bounds) {
-        Point pt = p;
-
-        Tile top = targetList.Find(t => t.LayerIndex == targetLayer +1 && t.ContainPoint(pt));
+        Tile top = targetList.Find(t => t.LayerIndex == targetLayer +1 && t.ContainPoint(p));
         if(top != null && top.State != Tile.TileState.MATCHED) {
           return false;
         }
@@ -580,21 +578,21 @@ public class Mahjong : ITileListener {
     }
     
     int totalCount = 0;
-    int pairCount = 0;
+    int groupSize = 0;
 
     for ( int i = 0; i < matchables.Count; i ++ )
     {
       switch (matchables[i].Type) {
         case Tile.TileType.FLOWER:
-          pairCount = matchables.FindAll(t => t.Type == Tile.TileType.FLOWER).Count;
+          groupSize = matchables.FindAll(t => t.Type == Tile.TileType.FLOWER).Count;
           break;
 
         case Tile.TileType.SEASON:
-          pairCount = matchables.FindAll(t => t.Type == Tile.TileType.SEASON).Count;
+          groupSize = matchables.FindAll(t => t.Type == Tile.TileType.SEASON).Count;
           break;
 
         case Tile.TileType.NORMAL:
-          pairCount = matchables.FindAll(t => t.ImageIndex == matchables[i].ImageIndex).Count;
+          groupSize = matchables.FindAll(t => t.ImageIndex == matchables[i].ImageIndex).Count;
           break;
 
         default:
@@ -605,7 +603,7 @@ public class Mahjong : ITileListener {
       // Each tile adds half the size of its matching group, so a group is counted once per member;
       // dividing the total by 2 then gives the estimate. Example: 4 equal free tiles add 2 each, 8
       // in all, returning 4.
-      totalCount += pairCount / 2;
+      totalCount += groupSize / 2;
     }
 
     return totalCount / 2;
@@ -624,8 +622,6 @@ public class Mahjong : ITileListener {
 
     TileLayer layer = layers[layerIndex];
     
-    Tile tile = layer.Tiles.Find(t => t.ContainPoint(pt));
-
-    return tile;
+    return layer.Tiles.Find(t => t.ContainPoint(pt));
   }
 }
