@@ -202,9 +202,7 @@ public class CoinStoreItem : BMRecycler
     }
 
 	public Vector2 GetBGSize(){
-		MeshRenderer mr = bg.GetComponent<MeshRenderer> ();
-
-		return mr.bounds.extents;
+		return bg.GetComponent<MeshRenderer> ().bounds.extents;
 	}
 
     private void OnClickItem()
@@ -325,8 +323,7 @@ public class CoinStoreItem : BMRecycler
 
         List<GameObject> animationCoinList = new List<GameObject>();
 
-        string intervalIdAni = string.Format("coinani");
-        Sequence seqAni = new Sequence(new SequenceParms().Id(intervalIdAni).OnComplete((data) => {
+        Sequence seqAni = new Sequence(new SequenceParms().Id("coinani").OnComplete((data) => {
             for(int i = 0; i < animationCoinList.Count; i++) {
                 BMPool.Abandon(animationCoinList[i]);
             }

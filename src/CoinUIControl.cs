@@ -49,11 +49,11 @@ public class CoinUIControl : MonoBehaviour
 
 				// The last split piece is dropped, so the file must end with a newline. Example:
 				// "a\nb\n" splits into 3 pieces and gives 2 rows.
-				int ListCount = lineArrayList.Length - 1;
+				int rowCount = lineArrayList.Length - 1;
 
-				coinCondition = new CoinCondition[ListCount];
+				coinCondition = new CoinCondition[rowCount];
 
-				for (int i = 0; i < ListCount; i++)
+				for (int i = 0; i < rowCount; i++)
 				{
 					string[] commaArrayList = lineArrayList[i].Split(',');
 					int[] coinList = { 
@@ -78,8 +78,7 @@ public class CoinUIControl : MonoBehaviour
 	{
 		get
 		{
-			int count = PlayerPrefs.GetInt("useHintCount", 0);
-			return count;
+			return PlayerPrefs.GetInt("useHintCount", 0);
 		}
 		set
 		{
@@ -92,8 +91,7 @@ public class CoinUIControl : MonoBehaviour
 	{
 		get
 		{
-			int count = PlayerPrefs.GetInt("useShuffleCount", 0);
-			return count;
+			return PlayerPrefs.GetInt("useShuffleCount", 0);
 		}
 		set
 		{
@@ -106,8 +104,7 @@ public class CoinUIControl : MonoBehaviour
 	{
 		get
 		{
-			int count = PlayerPrefs.GetInt("useStuckedCount", 0);
-			return count;
+			return PlayerPrefs.GetInt("useStuckedCount", 0);
 		}
 		set
 		{
@@ -180,8 +177,7 @@ public class CoinUIControl : MonoBehaviour
 	{
 		get
 		{
-			int count = PriveLio.Wallet.GetItemCount("coin");
-			return count;
+			return PriveLio.Wallet.GetItemCount("coin");
 		}
 	}
 

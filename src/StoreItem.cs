@@ -138,11 +138,11 @@ public class StoreItem : BMRecycler {
 	/// <summary>
 	/// Exact, case-sensitive match on the display name. Any unlisted name falls back to white.
 	/// </summary>
-	Color32 GetPackColor(string pack)
+	Color32 GetPackColor(string display)
 	{
 		Color32 color = Color.white;
 		
-		switch(pack)
+		switch(display)
         {
             case "LAKE":
 				color = LAKE_COLOR;
@@ -180,8 +180,7 @@ public class StoreItem : BMRecycler {
 	/// Returns the extents of the background's world bounds, which are half its size on each axis.
 	/// </summary>
 	public Vector2 GetBGSize() {
-		MeshRenderer mr = bg.GetComponent<MeshRenderer>();
-		return mr.bounds.extents;
+		return bg.GetComponent<MeshRenderer>().bounds.extents;
 	}
 	
 	void OnClickItem()

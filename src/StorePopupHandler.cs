@@ -91,7 +91,6 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     void Start()
     {
-        var isAmazon = Context.BMPlatform.storeType == PlatformContext.StoreType.AmazonStore;
         restoreItem.SetActive(false);
     }
 
@@ -111,10 +110,9 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
         coinUI.SetItemChangeAction(false);
 
-        var propertyName = string.Format("coinani");
         // Finishes any coin animation tweens still running from an earlier visit before the list
         // is rebuilt.
-        HOTween.Complete(propertyName);
+        HOTween.Complete("coinani");
 
         ClearItemsAndReset();
 
@@ -247,10 +245,9 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     private void UpdateStoreUI()
     {
         var currentPos = new Vector3(-0.05f, -1.30f, 0);
-        float currentY = 0;
+        float currentY = STORE_START_Y;
         float totalLength = 0;
 
-        currentY = STORE_START_Y;
         if (isWeekendSaleOn)
         {
             // During a sale the list starts 0.95 lower and the countdown row takes the top slot.
@@ -357,8 +354,7 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     {
         BMSoundHelper.Play("popup_out");
 
-        var propertyName = string.Format("coinani");
-        HOTween.Complete(propertyName);
+        HOTween.Complete("coinani");
     }
 
     void OnEscape()
@@ -412,9 +408,9 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             Scene.Unlock();
             if (success)
             {
-                foreach (var rewards in particularBundle.rewards)
+                foreach (var reward in particularBundle.rewards)
                 {
-                    Wallet.Gain(rewards.itemId, rewards.count, "iap");
+                    Wallet.Gain(reward.itemId, reward.count, "iap");
                     Wallet.Save();
                 }
             }
@@ -485,9 +481,9 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     /// length is count * (2 * size + ITEM_GAP). The coin tab leaves itemCount at 0, so the length
     /// becomes 0.
     /// </summary>
-    private void SetupStoreList(string packageName)
+    private void SetupStoreList(string tapName)
     {
-        currentTapName = packageName;
+        currentTapName = tapName;
 
         foreach(var it in bundleStoreItems)
         {

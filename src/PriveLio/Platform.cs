@@ -15,27 +15,13 @@ namespace PriveLio
 		}
 		#endregion
 	}
-
-
-	/// <summary>
-	/// Platform facts the game branches on.
-	/// </summary>
-	public class PlatformContext
-	{
-		public enum StoreType
-		{
-			GooglePlay,
-			AmazonStore
-		}
-	}
 }
 
 
 namespace PriveLio.Context
 {
 	/// <summary>
-	/// The running platform: which store the build is for and whether this is the first start
-	/// after install.
+	/// The running platform: whether this is the first start after install.
 	/// </summary>
 	public static class BMPlatform
 	{
@@ -54,11 +40,6 @@ namespace PriveLio.Context
 		/// True for the whole of the first start after install, false on every later one.
 		/// </summary>
 		public static bool isFirstRun { get; private set; }
-
-		public static PlatformContext.StoreType storeType
-		{
-			get { return PlatformContext.StoreType.GooglePlay; }
-		}
 		#endregion
 
 
